@@ -1,0 +1,9 @@
+namespace Invasion_Defender
+{
+    class Credits
+    {
+        public Credits()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Invasion_Defender
+{
+    static class Program
+    {
+
+        static void Main(string[] args)
+        {
+            using (Game1 game = new Game1())
+            {
+                game.Run();
+            }
+        }
+    }
+
+    
+}
