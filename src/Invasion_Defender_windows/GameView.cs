@@ -191,6 +191,7 @@ namespace Invasion_Defender
 
             graphics.GraphicsDevice.Clear(Color.Black);
             font_ingameBig = targetGame.Content.Load<SpriteFont>("PericlesVBIG");
+            font_ingame2 = targetGame.Content.Load<SpriteFont>("PericlesSmall");
             
             // Start background load
             preloader = new Thread(LoadingThread);

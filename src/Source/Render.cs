@@ -24,17 +24,13 @@ namespace Invasion_Defender
             {
                 new VertexElement(
                     0,
-                    0,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Position,
                     0
                 ),
                 new VertexElement(
-                    0,
                     sizeof(float) *3,
                     VertexElementFormat.Single,
-                    VertexElementMethod.Default,
                     VertexElementUsage.PointSize,
                     0
                 ),
@@ -64,37 +60,27 @@ namespace Invasion_Defender
             {
                 new VertexElement(
                     0,
-                    0,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Position,
                     0),
                 new VertexElement(
-                    0,
                     sizeof(float) * 3,
                     VertexElementFormat.Vector2,
-                    VertexElementMethod.Default,
                     VertexElementUsage.TextureCoordinate,
                     0),
                 new VertexElement(
-                    0,
                     sizeof(float) * 5,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Normal,
                     0),
                 new VertexElement(
-                    0,
                     sizeof(float) * 8,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Tangent,
                     0),
                  new VertexElement(
-                    0,
                     sizeof(float) * 11,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Binormal,
                     0),
             };
@@ -289,30 +275,22 @@ namespace Invasion_Defender
             new VertexElement[] {
                 new VertexElement(
                     0,
-                    0,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Position,
                     0),
                 new VertexElement(
-                    0,
                     sizeof(float) * (3),
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Normal,
                     0),
                 new VertexElement(
-                    0,
                     sizeof(float) * (6),
                     VertexElementFormat.Vector4,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Color,
                     1),
                  new VertexElement(
-                    0,
                     sizeof(float) * (10),
                     VertexElementFormat.Vector2,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Color,
                     0),
            };
@@ -345,33 +323,25 @@ namespace Invasion_Defender
              {
                 new VertexElement(
                     0,
-                    0,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Position,
                     0
                 ),
                  new VertexElement(
-                    0,
                     sizeof(float) * 3,
                     VertexElementFormat.Vector2,
-                    VertexElementMethod.Default,
                     VertexElementUsage.TextureCoordinate,
                     0
                 ),
                  new VertexElement(
-                    0,
                     sizeof(float) * 5,
                     VertexElementFormat.Vector4,
-                    VertexElementMethod.Default,
                     VertexElementUsage.TextureCoordinate,
                     1
                 ),
                  new VertexElement(
-                    0,
                     sizeof(float) * 9,
                     VertexElementFormat.Vector3,
-                    VertexElementMethod.Default,
                     VertexElementUsage.Normal,
                     0
                 ),
@@ -448,10 +418,10 @@ namespace Invasion_Defender
             effect.Parameters["xEnableShadow"].SetValue(false);
 
             //Initial Render Target Set up
-            vertexPosColDecl = new VertexDeclaration(graphics.GraphicsDevice, VertexPositionColor.VertexElements);
-            reflectionRenderTarget = new RenderTarget2D(graphics.GraphicsDevice, graphics.PreferredBackBufferWidth / 4, graphics.PreferredBackBufferHeight / 4, 1, graphics.GraphicsDevice.DisplayMode.Format);
-            shadowRenderTarget = new RenderTarget2D(graphics.GraphicsDevice, 1024, 512, 1, SurfaceFormat.Color);
-            shadowRenderTargetLayerTwo = new RenderTarget2D(graphics.GraphicsDevice, 1024, 512, 1, SurfaceFormat.Color);
+            vertexPosColDecl = VertexPositionColor.VertexDeclaration;
+            reflectionRenderTarget = new RenderTarget2D(graphics.GraphicsDevice, graphics.PreferredBackBufferWidth / 4, graphics.PreferredBackBufferHeight / 4, false, graphics.GraphicsDevice.DisplayMode.Format, DepthFormat.Depth24);
+            shadowRenderTarget = new RenderTarget2D(graphics.GraphicsDevice, 1024, 512, false, SurfaceFormat.Color, DepthFormat.None);
+            shadowRenderTargetLayerTwo = new RenderTarget2D(graphics.GraphicsDevice, 1024, 512, false, SurfaceFormat.Color, DepthFormat.None);
         }
 
         private void SetUpCameraProjection(float range)
@@ -656,12 +626,12 @@ namespace Invasion_Defender
 
         private void SetUpSpriteVertices()
         {
-            spriteDec = new VertexDeclaration(graphics.GraphicsDevice, VertexPointSprite.VertexElements);
+            spriteDec = new VertexDeclaration(VertexPointSprite.VertexElements);
         }
 
         private void setUpPointListSpriteArray(int number)
         {
-            spriteListDec = new VertexDeclaration(graphics.GraphicsDevice, VertexPosVelRandTime.VertexElements);
+            spriteListDec = new VertexDeclaration(VertexPosVelRandTime.VertexElements);
             particleListSize = number;
             particleListPointer = 0;
             particleListPointer2 = 0;
@@ -742,8 +712,8 @@ namespace Invasion_Defender
             cubeVertices[34] = new VertexPosTexNormalTanBitan(p7, Vector3.Left, u3, Vector3.Up, Vector3.Forward);
             cubeVertices[35] = new VertexPosTexNormalTanBitan(p4, Vector3.Left, u0, Vector3.Up, Vector3.Forward);
 
-            cubeVertexDec = new VertexDeclaration(graphics.GraphicsDevice, VertexPosTexNormalTanBitan.VertexElements);
-            cubeVertexBuffer = new VertexBuffer(graphics.GraphicsDevice, VertexPosTexNormalTanBitan.SizeInBytes * cubeVertices.Length, BufferUsage.WriteOnly);
+            cubeVertexDec = new VertexDeclaration(VertexPosTexNormalTanBitan.VertexElements);
+            cubeVertexBuffer = new VertexBuffer(graphics.GraphicsDevice, cubeVertexDec, cubeVertices.Length, BufferUsage.WriteOnly);
             cubeVertexBuffer.SetData(cubeVertices);
         }
 
@@ -768,8 +738,8 @@ namespace Invasion_Defender
             planeVertices[4] = new VertexPosTexNormalTanBitan(p3, Vector3.Forward, u3, Vector3.Up, Vector3.Right);
             planeVertices[5] = new VertexPosTexNormalTanBitan(p0, Vector3.Forward, u0, Vector3.Up, Vector3.Right);
 
-            planeVertexDec = new VertexDeclaration(graphics.GraphicsDevice, VertexPosTexNormalTanBitan.VertexElements);
-            planeVertexBuffer = new VertexBuffer(graphics.GraphicsDevice, VertexPosTexNormalTanBitan.SizeInBytes * planeVertices.Length, BufferUsage.WriteOnly);
+            planeVertexDec = new VertexDeclaration(VertexPosTexNormalTanBitan.VertexElements);
+            planeVertexBuffer = new VertexBuffer(graphics.GraphicsDevice, planeVertexDec, planeVertices.Length, BufferUsage.WriteOnly);
             planeVertexBuffer.SetData(planeVertices);
         }
 
@@ -794,8 +764,8 @@ namespace Invasion_Defender
             planeX4Vertices[4] = new VertexPosTexNormalTanBitan(p3, Vector3.Forward, u3, Vector3.Up, Vector3.Right);
             planeX4Vertices[5] = new VertexPosTexNormalTanBitan(p0, Vector3.Forward, u0, Vector3.Up, Vector3.Right);
 
-            planeX4VertexDec = new VertexDeclaration(graphics.GraphicsDevice, VertexPosTexNormalTanBitan.VertexElements);
-            planeX4VertexBuffer = new VertexBuffer(graphics.GraphicsDevice, VertexPosTexNormalTanBitan.SizeInBytes * planeX4Vertices.Length, BufferUsage.WriteOnly);
+            planeX4VertexDec = new VertexDeclaration(VertexPosTexNormalTanBitan.VertexElements);
+            planeX4VertexBuffer = new VertexBuffer(graphics.GraphicsDevice, planeX4VertexDec, planeX4Vertices.Length, BufferUsage.WriteOnly);
             planeX4VertexBuffer.SetData(planeX4Vertices);
         }
 
@@ -812,12 +782,12 @@ namespace Invasion_Defender
             vertices = CalculateNormals(vertices, indices);
 
             CopyToTerrainBuffers(vertices, indices);
-            terrainVertexDeclaration = new VertexDeclaration(graphics.GraphicsDevice, VertexMultitextured.VertexElements);
+            terrainVertexDeclaration = new VertexDeclaration(VertexMultitextured.VertexElements);
         }
 
         private void CopyToTerrainBuffers(VertexMultitextured[] vertices, int[] indices)
         {
-            terrainVertexBuffer = new VertexBuffer(graphics.GraphicsDevice, vertices.Length * VertexMultitextured.SizeInBytes, BufferUsage.WriteOnly);
+            terrainVertexBuffer = new VertexBuffer(graphics.GraphicsDevice, new VertexDeclaration(VertexMultitextured.VertexElements), vertices.Length, BufferUsage.WriteOnly);
             terrainVertexBuffer.SetData(vertices);
 
             terrainIndexBuffer = new IndexBuffer(graphics.GraphicsDevice, typeof(int), indices.Length, BufferUsage.WriteOnly);
@@ -1800,7 +1770,7 @@ namespace Invasion_Defender
                                                 {
                                                     effect.Parameters["xAmbient"].SetValue(0.6f);
                                                     effect.Parameters["xTint"].SetValue(futureColor.ToVector4());
-                                                    effect.Parameters["xSpecialModel"].SetValue(false);
+                                                    effect.Parameters["xSpecialModel"].SetValue(0);
 
                                                     mesh.Draw();
                                                 }

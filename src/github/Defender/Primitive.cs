@@ -61,9 +61,9 @@ namespace Invasion_Defender
                                    1,2,6,
                                    1,6,5 };
 
-            cubeVertexDec = new VertexDeclaration(graphics.GraphicsDevice, VertexPositionColor.VertexElements);
+            cubeVertexDec = VertexPositionColor.VertexDeclaration;
             cubeVertexBuffer = new VertexBuffer(graphics.GraphicsDevice,
-                cubeVertices.Length * VertexPositionColor.SizeInBytes, BufferUsage.WriteOnly);
+                cubeVertexDec, cubeVertices.Length, BufferUsage.WriteOnly);
             cubeVertexBuffer.SetData<VertexPositionColor>(cubeVertices);
             cubeIndexBuffer = new IndexBuffer(graphics.GraphicsDevice, typeof(int),
                     cubeIndices.Length, BufferUsage.WriteOnly);

@@ -537,7 +537,7 @@ namespace Invasion_Defender
 
                     bool grey = false;
                     if (i == 1 && menuNum == 0
-                        && !SaveData.isUnlocked(SerialData.Unlock.UnlockType.HARD))
+                        && !SaveData.isUnlocked(2))
                     {
                         grey = true;
                     }

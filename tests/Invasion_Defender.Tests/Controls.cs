@@ -1,0 +1,78 @@
+using System;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+namespace Invasion_Defender.Tests
+{
+    // The player's hands: an SDL virtual Xbox 360 controller, and key presses pushed into SDL's event queue, both read
+    // by MonoGame as a real pad and keyboard. SDL2 here is the library MonoGame loaded.
+    static class Controls
+    {
+        static Controls()
+        {
+            NativeLibrary.SetDllImportResolver(typeof(Controls).Assembly, (name, assembly, path) =>
+                name == "SDL2" ? (IntPtr)typeof(Game).Assembly.GetType("Sdl").GetField("NativeLibrary").GetValue(null) : IntPtr.Zero);
+        }
+
+        public enum Button { A, B, X, Y, Back, Guide, Start, LeftStick, RightStick, LeftShoulder, RightShoulder, Up, Down, Left, Right }
+        public enum Axis { LeftX, LeftY, RightX, RightY, LeftTrigger, RightTrigger }
+
+        static IntPtr pad;
+
+        // Plugs a controller into the game that is running; it is unplugged when the game ends.
+        public static void AttachPad()
+        {
+            int index = SDL_JoystickAttachVirtual(1, 6, 15, 0);
+            pad = SDL_JoystickOpen(index);
+            if (pad == IntPtr.Zero)
+                throw new InvalidOperationException("SDL gave no virtual controller");
+        }
+
+        public static void Press(Button button) => SDL_JoystickSetVirtualButton(pad, (int)button, 1);
+
+        public static void Release(Button button) => SDL_JoystickSetVirtualButton(pad, (int)button, 0);
+
+        // Full deflection is 1 or -1; MonoGame's Y axes point up, SDL's down.
+        public static void Move(Axis axis, float value)
+        {
+            bool vertical = axis == Axis.LeftY || axis == Axis.RightY;
+            SDL_JoystickSetVirtualAxis(pad, (int)axis, (short)Math.Clamp((vertical ? -value : value) * 32767, -32768, 32767));
+        }
+
+        public static void KeyDown(Keys key) => PushKey(0x300, key);
+
+        public static void KeyUp(Keys key) => PushKey(0x301, key);
+
+        static void PushKey(uint type, Keys key)
+        {
+            int sym = key switch
+            {
+                Keys.Enter => 13,
+                Keys.Space => 32,
+                Keys.Right => 0x4000004F,
+                Keys.Left => 0x40000050,
+                Keys.Down => 0x40000051,
+                Keys.Up => 0x40000052,
+                Keys.LeftShift => 0x400000E1,
+                _ => char.ToLowerInvariant((char)key),
+            };
+            var e = new KeyEvent { Type = type, State = (byte)(type == 0x300 ? 1 : 0), Sym = sym };
+            SDL_PushEvent(ref e);
+        }
+
+        [StructLayout(LayoutKind.Explicit, Size = 56)]
+        struct KeyEvent
+        {
+            [FieldOffset(0)] public uint Type;
+            [FieldOffset(12)] public byte State;
+            [FieldOffset(20)] public int Sym;
+        }
+
+        [DllImport("SDL2")] static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
+        [DllImport("SDL2")] static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("SDL2")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport("SDL2")] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+        [DllImport("SDL2")] static extern int SDL_PushEvent(ref KeyEvent e);
+    }
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Invasion_Defender.Tests
+{
+    // Runs the real game, as Program does, on the one thread that every game of this process runs on (MonoGame keeps
+    // the first thread that touches it as its UI thread), with a scenario stepped once a frame. The tests' saves go to
+    // an XDG data folder of their own.
+    static class GameRunner
+    {
+        public static readonly string SaveFile;
+        static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static GameRunner()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "invasion-defender-tests-" + Environment.ProcessId);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            SaveFile = Path.Combine(home, "SavedGames", SaveData.folderSaveName, SaveData.savename);
+            new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true }.Start();
+        }
+
+        public static object Until(Func<bool> condition) => condition;
+
+        public static object Seconds(double seconds) => TimeSpan.FromSeconds(seconds);
+
+        public static void DeleteSave()
+        {
+            if (File.Exists(SaveFile))
+                File.Delete(SaveFile);
+        }
+
+        // Each yield ends a frame; a Func<bool> yielded holds the scenario until it answers true, a TimeSpan for that long.
+        public static void Play(Func<GameState, IEnumerable<object>> scenario, int timeoutSeconds = 240)
+        {
+            Exception failure = null;
+            var done = new ManualResetEventSlim();
+            work.Add(() =>
+            {
+                try
+                {
+                    using (Game1 game = new Game1())
+                    {
+                        game.Components.Add(new Scenario(game, scenario(SaveData.gs).GetEnumerator(), TimeSpan.FromSeconds(timeoutSeconds), e => failure = e));
+                        game.Run();
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = failure ?? e;
+                }
+                done.Set();
+            });
+            done.Wait();
+            if (failure != null)
+                throw new Exception("The game scenario failed", failure);
+        }
+
+        class Scenario : GameComponent
+        {
+            readonly IEnumerator<object> steps;
+            readonly Stopwatch clock = Stopwatch.StartNew();
+            readonly TimeSpan timeout;
+            readonly Action<Exception> fail;
+            Func<bool> waitFor;
+
+            public Scenario(Game game, IEnumerator<object> steps, TimeSpan timeout, Action<Exception> fail) : base(game)
+            {
+                this.steps = steps;
+                this.timeout = timeout;
+                this.fail = fail;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                try
+                {
+                    if (clock.Elapsed > timeout)
+                        throw new TimeoutException("The scenario did not finish in " + timeout);
+                    if (waitFor != null && !waitFor())
+                        return;
+                    waitFor = null;
+                    if (!steps.MoveNext())
+                    {
+                        Game.Exit();
+                        return;
+                    }
+                    if (steps.Current is Func<bool> condition)
+                        waitFor = condition;
+                    else if (steps.Current is TimeSpan wait)
+                    {
+                        TimeSpan until = clock.Elapsed + wait;
+                        waitFor = () => clock.Elapsed >= until;
+                    }
+                }
+                catch (Exception e)
+                {
+                    fail(e);
+                    Game.Exit();
+                }
+            }
+        }
+    }
+}
