@@ -314,6 +314,30 @@ namespace Invasion_Defender
                 {
                     Left_Mouse_Released = true;
                 }
+                if (Keyboard.GetState().IsKeyUp(Keys.Enter))
+                {
+                    Key_Enter_Released = true;
+                }
+                if (Keyboard.GetState().IsKeyUp(Keys.Escape))
+                {
+                    Key_Escape_Released = true;
+                }
+                if (Keyboard.GetState().IsKeyUp(Keys.Up))
+                {
+                    Key_Up_Released = true;
+                }
+                if (Keyboard.GetState().IsKeyUp(Keys.Down))
+                {
+                    Key_Down_Released = true;
+                }
+                if (Keyboard.GetState().IsKeyUp(Keys.Left))
+                {
+                    Key_Left_Released = true;
+                }
+                if (Keyboard.GetState().IsKeyUp(Keys.Right))
+                {
+                    Key_Right_Released = true;
+                }
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -38,6 +39,27 @@ namespace Invasion_Defender.Tests
         {
             bool vertical = axis == Axis.LeftY || axis == Axis.RightY;
             SDL_JoystickSetVirtualAxis(pad, (int)axis, (short)Math.Clamp((vertical ? -value : value) * 32767, -32768, 32767));
+        }
+
+        // A press and release, each held for two frames, as steps of a scenario.
+        public static IEnumerable<object> Tap(Keys key)
+        {
+            KeyDown(key);
+            yield return null;
+            yield return null;
+            KeyUp(key);
+            yield return null;
+            yield return null;
+        }
+
+        public static IEnumerable<object> Push(Button button)
+        {
+            Press(button);
+            yield return null;
+            yield return null;
+            Release(button);
+            yield return null;
+            yield return null;
         }
 
         public static void KeyDown(Keys key) => PushKey(0x300, key);

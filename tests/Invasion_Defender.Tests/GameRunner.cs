@@ -1,10 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -31,13 +34,31 @@ namespace Invasion_Defender.Tests
 
         public static object Seconds(double seconds) => TimeSpan.FromSeconds(seconds);
 
+        // Writes the save file through the game's own SaveData, as an earlier session would have left it.
+        public static void WriteSave(Func<SerialData.Stats, SerialData.Stats> change)
+        {
+            SaveData.GetStorageDevice();
+            SaveData.currentStats = new SerialData.Stats { screenSize = new Rectangle(0, 0, 1280, 780), musicVol = 1, soundVol = 1 };
+            SaveData.LoadMedals();
+            SaveData.LoadUnlocks();
+            SaveData.currentStats = change(SaveData.currentStats);
+            SaveData.SaveStats();
+            WaitForSave();
+        }
+
+        public static void WaitForSave()
+        {
+            ((Thread)typeof(SaveData).GetField("savingThread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))?.Join();
+        }
+
         public static void DeleteSave()
         {
             if (File.Exists(SaveFile))
                 File.Delete(SaveFile);
         }
 
-        // Each yield ends a frame; a Func<bool> yielded holds the scenario until it answers true, a TimeSpan for that long.
+        // Each yield ends a frame; a Func<bool> yielded holds the scenario until it answers true, a TimeSpan for that
+        // long, and a sequence of steps runs in its place.
         public static void Play(Func<GameState, IEnumerable<object>> scenario, int timeoutSeconds = 240)
         {
             Exception failure = null;
@@ -51,6 +72,9 @@ namespace Invasion_Defender.Tests
                         game.Components.Add(new Scenario(game, scenario(SaveData.gs).GetEnumerator(), TimeSpan.FromSeconds(timeoutSeconds), e => failure = e));
                         game.Run();
                     }
+                    // MonoGame deletes a disposed game's GL context in the next game's loop, after SDL has closed
+                    // the display it belonged to, and crashes: forget it instead.
+                    ((IList)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
                 }
                 catch (Exception e)
                 {
@@ -65,7 +89,7 @@ namespace Invasion_Defender.Tests
 
         class Scenario : GameComponent
         {
-            readonly IEnumerator<object> steps;
+            readonly Stack<IEnumerator<object>> steps = new Stack<IEnumerator<object>>();
             readonly Stopwatch clock = Stopwatch.StartNew();
             readonly TimeSpan timeout;
             readonly Action<Exception> fail;
@@ -73,13 +97,15 @@ namespace Invasion_Defender.Tests
 
             public Scenario(Game game, IEnumerator<object> steps, TimeSpan timeout, Action<Exception> fail) : base(game)
             {
-                this.steps = steps;
+                this.steps.Push(steps);
                 this.timeout = timeout;
                 this.fail = fail;
             }
 
             public override void Update(GameTime gameTime)
             {
+                if (steps.Count == 0)
+                    return;
                 try
                 {
                     if (clock.Elapsed > timeout)
@@ -87,14 +113,24 @@ namespace Invasion_Defender.Tests
                     if (waitFor != null && !waitFor())
                         return;
                     waitFor = null;
-                    if (!steps.MoveNext())
+                    while (!steps.Peek().MoveNext())
                     {
-                        Game.Exit();
-                        return;
+                        steps.Pop();
+                        if (steps.Count == 0)
+                        {
+                            Game.Exit();
+                            return;
+                        }
                     }
-                    if (steps.Current is Func<bool> condition)
+                    object step = steps.Peek().Current;
+                    if (step is IEnumerable<object> sequence)
+                    {
+                        steps.Push(sequence.GetEnumerator());
+                        Update(gameTime);
+                    }
+                    else if (step is Func<bool> condition)
                         waitFor = condition;
-                    else if (steps.Current is TimeSpan wait)
+                    else if (step is TimeSpan wait)
                     {
                         TimeSpan until = clock.Elapsed + wait;
                         waitFor = () => clock.Elapsed >= until;
@@ -102,6 +138,7 @@ namespace Invasion_Defender.Tests
                 }
                 catch (Exception e)
                 {
+                    steps.Clear();
                     fail(e);
                     Game.Exit();
                 }

@@ -1,5 +1,3 @@
-using System.Reflection;
-using System.Threading;
 using Xunit;
 
 namespace Invasion_Defender.Tests
@@ -10,14 +8,15 @@ namespace Invasion_Defender.Tests
         public void Stats_saved_to_the_storage_device_are_read_back_from_the_save_file()
         {
             GameRunner.DeleteSave();
-            SaveData.GetStorageDevice();
-            SaveData.currentStats = new SerialData.Stats { lifetimeScore = 123456, towerBuiltCount = 7, styleNumber = 2, soundVol = 0.3f, musicVol = 0.8f };
-            SaveData.LoadMedals();
-            SaveData.LoadUnlocks();
-            SaveData.currentStats.medalList[12].isAwarded = true;
-
-            SaveData.SaveStats();
-            ((Thread)typeof(SaveData).GetField("savingThread", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Join();
+            GameRunner.WriteSave(stats =>
+            {
+                stats.lifetimeScore = 123456;
+                stats.towerBuiltCount = 7;
+                stats.styleNumber = 2;
+                stats.soundVol = 0.3f;
+                stats.medalList[12].isAwarded = true;
+                return stats;
+            });
             SaveData.currentStats = new SerialData.Stats();
 
             Assert.True(System.IO.File.Exists(GameRunner.SaveFile));
