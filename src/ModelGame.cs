@@ -469,13 +469,12 @@ namespace Invasion_Defender
                 }
             }
 
-            if (GamePad.GetState(gs.playerpad).Triggers.Right > 0 || (Keyboard.GetState().IsKeyDown(Keys.LeftShift) && Game1.AllKeysUp))
+            if (GamePad.GetState(gs.playerpad).Triggers.Right > 0 || Keyboard.GetState().IsKeyDown(Keys.LeftShift))
             {
                 if (gs.actionForRT != "")
                 {
                     contextMenu.Show(new Vector3(gs.cursorX, gs.cursorY, 0));
                     Button_RT_Released = false;
-                    Game1.AllKeysUp = false;
                 }
                 else
                 {
@@ -857,7 +856,7 @@ namespace Invasion_Defender
                             towerCost += Tower.types[squareTower.typeNumber,i].buildCost;
                         }
 
-                        int sellValue = (int)Math.Ceiling((double)(towerCost / 3));
+                        int sellValue = (int)Math.Ceiling(towerCost / 3.0);
 
                         if (EnemyWave.currentWave == -1)
                         {

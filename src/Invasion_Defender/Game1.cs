@@ -74,7 +74,7 @@ namespace Invasion_Defender
                 && !Keyboard.GetState().IsKeyDown(Keys.S) && !Keyboard.GetState().IsKeyDown(Keys.D)
                 && !Keyboard.GetState().IsKeyDown(Keys.W))
             {
-                if ( !Keyboard.GetState().IsKeyDown(Keys.LeftShift) && Game1.AllKeysUp == false)
+                if (Game1.AllKeysUp == false)
                 {
                     Game1.AllKeysUp = true;
                 }

@@ -28,38 +28,47 @@ namespace Invasion_Defender.Tests
             pad = SDL_JoystickOpen(index);
             if (pad == IntPtr.Zero)
                 throw new InvalidOperationException("SDL gave no virtual controller");
+            Move(Axis.LeftTrigger, 0);
+            Move(Axis.RightTrigger, 0);
         }
 
         public static void Press(Button button) => SDL_JoystickSetVirtualButton(pad, (int)button, 1);
 
         public static void Release(Button button) => SDL_JoystickSetVirtualButton(pad, (int)button, 0);
 
-        // Full deflection is 1 or -1; MonoGame's Y axes point up, SDL's down.
+        // Full deflection is 1 or -1 (a trigger: 1, released 0); MonoGame's Y axes point up, SDL's down, and SDL maps
+        // a trigger's whole raw range onto 0..1.
         public static void Move(Axis axis, float value)
         {
-            bool vertical = axis == Axis.LeftY || axis == Axis.RightY;
-            SDL_JoystickSetVirtualAxis(pad, (int)axis, (short)Math.Clamp((vertical ? -value : value) * 32767, -32768, 32767));
+            if (axis == Axis.LeftTrigger || axis == Axis.RightTrigger)
+                value = value * 2 - 1;
+            else if (axis == Axis.LeftY || axis == Axis.RightY)
+                value = -value;
+            SDL_JoystickSetVirtualAxis(pad, (int)axis, (short)Math.Clamp(value * 32768, -32768, 32767));
         }
 
-        // A press and release, each held for two frames, as steps of a scenario.
+        // A press and release, each held for two drawn frames, as steps of a scenario.
         public static IEnumerable<object> Tap(Keys key)
         {
             KeyDown(key);
-            yield return null;
-            yield return null;
+            yield return GameRunner.Frames(2);
             KeyUp(key);
-            yield return null;
-            yield return null;
+            yield return GameRunner.Frames(2);
         }
 
         public static IEnumerable<object> Push(Button button)
         {
             Press(button);
-            yield return null;
-            yield return null;
+            yield return GameRunner.Frames(2);
             Release(button);
-            yield return null;
-            yield return null;
+            yield return GameRunner.Frames(2);
+        }
+
+        // The window's close button.
+        public static void Quit()
+        {
+            var e = new KeyEvent { Type = 0x100 };
+            SDL_PushEvent(ref e);
         }
 
         public static void KeyDown(Keys key) => PushKey(0x300, key);

@@ -32,6 +32,16 @@ namespace Invasion_Defender.Tests
 
         public static object Until(Func<bool> condition) => condition;
 
+        // Until the game has drawn n more frames: input that the game reads while drawing, or that is pressed and
+        // released within one frame's run of updates, needs them.
+        public static object Frames(int n)
+        {
+            int until = draws + n;
+            return Until(() => draws >= until);
+        }
+
+        static int draws;
+
         public static object Seconds(double seconds) => TimeSpan.FromSeconds(seconds);
 
         // Writes the save file through the game's own SaveData, as an earlier session would have left it.
@@ -87,7 +97,7 @@ namespace Invasion_Defender.Tests
                 throw new Exception("The game scenario failed", failure);
         }
 
-        class Scenario : GameComponent
+        class Scenario : DrawableGameComponent
         {
             readonly Stack<IEnumerator<object>> steps = new Stack<IEnumerator<object>>();
             readonly Stopwatch clock = Stopwatch.StartNew();
@@ -100,6 +110,11 @@ namespace Invasion_Defender.Tests
                 this.steps.Push(steps);
                 this.timeout = timeout;
                 this.fail = fail;
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
+                draws++;
             }
 
             public override void Update(GameTime gameTime)

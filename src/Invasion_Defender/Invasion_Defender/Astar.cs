@@ -132,7 +132,6 @@ namespace Invasion_Defender
 
         }
 
-        static Enemy pathTester = new Enemy(-1, 8, default(EnemyWave.type));
         public static bool pathIsBlocked = true;
         public static object m_lock = new object();
 
@@ -279,6 +278,7 @@ namespace Invasion_Defender
         }
 
         public static GridItem[,] pathGrid = new GridItem[80, 80];  //includes outside borders!
+        static Enemy pathTester = new Enemy(-1, 8, default(EnemyWave.type));
         private static bool needPathRedo = false;
 
         /// <summary>

@@ -77,18 +77,18 @@ namespace Invasion_Defender
 		{
 			if (PathFindThread != null)
 			{
-				PathFindThread.Abort();
+				PathFindThread = null;
 			}
 			if (TheTowerThread != null)
 			{
-				TheTowerThread.Abort();
+				TheTowerThread = null;
 			}
 		}
 		public static void TowerThread()
 		{
 			Thread.CurrentThread.SetProcessorAffinity(new int[] { 5 });
 
-			while (true)
+			while (TheTowerThread == Thread.CurrentThread)
 			{
 				if (!gs.gamePaused)
 				{
@@ -107,7 +107,7 @@ namespace Invasion_Defender
 
 			Thread.CurrentThread.SetProcessorAffinity(new int[] { processorAffinity });
 			
-			while (true)
+			while (PathFindThread == Thread.CurrentThread)
 			{
 				if (!gs.gamePaused)
 				{
