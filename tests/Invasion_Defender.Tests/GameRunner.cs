@@ -42,6 +42,9 @@ namespace Invasion_Defender.Tests
 
         static int draws;
 
+        // Called once a frame after the game has drawn it, before it is shown.
+        public static Action Drawn;
+
         public static object Seconds(double seconds) => TimeSpan.FromSeconds(seconds);
 
         // Writes the save file through the game's own SaveData, as an earlier session would have left it.
@@ -90,6 +93,7 @@ namespace Invasion_Defender.Tests
                 {
                     failure = failure ?? e;
                 }
+                Drawn = null;
                 done.Set();
             });
             done.Wait();
@@ -115,6 +119,7 @@ namespace Invasion_Defender.Tests
             public override void Draw(GameTime gameTime)
             {
                 draws++;
+                Drawn?.Invoke();
             }
 
             public override void Update(GameTime gameTime)

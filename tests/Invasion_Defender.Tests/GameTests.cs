@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 using static Invasion_Defender.Tests.Controls;
 using static Invasion_Defender.Tests.GameRunner;
@@ -224,6 +227,212 @@ namespace Invasion_Defender.Tests
             gameThreads(new[] { "PathFindThread", "TheTowerThread" }.Select(name => (Thread)typeof(Enemy).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToList());
             Quit();
             yield return Until(() => false);
+        }
+
+        [Fact]
+        public void The_super_weapon_is_built_once_charges_and_fires_an_air_strike_a_carpet_bomb_and_a_nuke_by_its_level()
+        {
+            WriteSave(stats => { stats.lifetimeScore = 2000000; return stats; });
+            Play(SuperWeapons);
+        }
+
+        static IEnumerable<object> SuperWeapons(GameState gs)
+        {
+            yield return ToNewGame(gs);
+            gs.cash = 5000; // as if earned
+            yield return Build(gs, Button.X, Button.X);
+            Tower weapon = gs.mGame.whatTowerIsHere(5, 5);
+            Assert.Equal(10, weapon.typeNumber);
+            Assert.True(gs.hasSuperWeapon);
+            yield return Push(Button.Right);
+            yield return Build(gs, Button.X, Button.X);
+            Assert.Null(gs.mGame.whatTowerIsHere(6, 5));
+            yield return Push(Button.Left);
+
+            int[] fired = new int[4];
+            for (int level = 1; level <= 3; level++)
+            {
+                yield return Until(() => gs.superWeaponCharging);
+                Assert.Equal(level, gs.superWeaponLevel);
+                Assert.True(gs.superWeaponCountDown > 170);
+                SuperWeapon last = gs.superWeapon;
+                yield return Push(Button.RightShoulder);
+                Assert.Same(last, gs.superWeapon);
+                if (level == 3)
+                {
+                    Move(Axis.LeftTrigger, 1);
+                    yield return Seconds(0.2);
+                    Move(Axis.LeftTrigger, 0);
+                    yield return Until(() => gs.enemyData.Count(e => e.posx >= 0) >= 3);
+                }
+                gs.superWeaponCountDown = 0; // charged
+                yield return Until(() => gs.superWeaponCountDown == 0);
+                yield return Push(Button.RightShoulder);
+                Assert.NotSame(last, gs.superWeapon);
+                Assert.Equal(level, gs.superWeapon.weaponLevel);
+                Assert.True(gs.superWeaponCountDown > 170);
+                fired[level] = level == 1 ? SaveData.currentStats.airStrikeCount : level == 2 ? SaveData.currentStats.carpetBombCount : SaveData.currentStats.tacticalNukeCount;
+                if (level < 3)
+                {
+                    yield return Until(() => weapon.buildPercent == 1);
+                    yield return null;
+                    Assert.StartsWith("upgrade", gs.actionForX);
+                    yield return Push(Button.X);
+                }
+            }
+            Assert.Equal(new[] { 1, 1, 1 }, fired.Skip(1));
+            var onField = gs.enemyData.ToList();
+            yield return Until(() => SuperWeapon.nukeTimer > 0);
+            Assert.All(onField, e => Assert.True(e.curHealth <= 0));
+            yield return Until(() => gs.superWeapon == null);
+            Assert.Equal(0, SuperWeapon.nukeTimer);
+        }
+
+        [Fact]
+        public void Start_pauses_with_its_menu_the_right_stick_moves_the_camera_and_the_left_bumper_shows_the_overlay()
+        {
+            DeleteSave();
+            Play(Pause);
+        }
+
+        static IEnumerable<object> Pause(GameState gs)
+        {
+            yield return ToNewGame(gs);
+            Move(Axis.RightY, 1);
+            yield return Seconds(0.5);
+            Assert.Equal(8, gs.cameraPitch);
+            Move(Axis.RightY, -1);
+            yield return Seconds(0.6);
+            Assert.Equal(15, gs.cameraPitch);
+            Move(Axis.RightY, 0);
+            Move(Axis.RightX, 1);
+            yield return Seconds(1);
+            Assert.Equal(90, gs.cameraRotate);
+            Move(Axis.RightX, 0);
+            yield return Seconds(1);
+            Assert.InRange(gs.cameraRotate, 0, 10);
+            yield return Until(() => gs.cameraRotate < 0.5f);
+
+            yield return Build(gs, Button.B, Button.Y);
+            Tower wall = gs.mGame.whatTowerIsHere(5, 5);
+            wall.currentHealth = wall.maxHealth / 2; // as if hit
+            yield return Push(Button.Down);
+            yield return Push(Button.Down);
+            var blocked = new Color[1];
+            Drawn = () =>
+            {
+                Vector3 at = gs.gv.graphics.GraphicsDevice.Viewport.Project(new Vector3(5, 0, 0.02f), gs.gv.render.projectionMatrix, gs.gv.render.viewMatrix, Matrix.Identity);
+                gs.gv.graphics.GraphicsDevice.GetBackBufferData(new Rectangle((int)at.X, (int)at.Y, 1, 1), blocked, 0, 1);
+            };
+            yield return Frames(2);
+            Assert.True(blocked[0].R < 20);
+            Press(Button.LeftShoulder);
+            yield return Frames(3);
+            Assert.True(blocked[0].R > 40 && blocked[0].G < 20);
+            Vector4 tint = gs.gv.towerModels[Tower.types[wall.typeNumber, 0].modelNum].Meshes[0].Effects[0].Parameters["xTint"].GetValueVector4();
+            Assert.Equal(0.5f, tint.X, 2);
+            Assert.Equal(0.5f, tint.Y, 2);
+            Assert.Equal(0f, tint.Z);
+            Release(Button.LeftShoulder);
+            Drawn = null;
+
+            HudView pause = gs.gv.hud;
+            yield return Push(Button.Start);
+            Assert.True(gs.gamePaused);
+            Assert.Equal(0, pause.selection);
+            yield return Push(Button.Down);
+            yield return Push(Button.A);
+            Assert.Equal(0f, gs.soundVolume);
+            yield return Push(Button.A);
+            Assert.Equal(0.1f, gs.soundVolume, 3);
+            yield return Push(Button.Down);
+            yield return Push(Button.A);
+            Assert.Equal(0f, gs.musicVolume);
+            Assert.Equal(0f, MediaPlayer.Volume);
+            yield return Push(Button.Up);
+            yield return Push(Button.Up);
+            yield return Push(Button.A);
+            Assert.False(gs.gamePaused);
+            yield return Push(Button.Start);
+            Assert.True(gs.gamePaused);
+            yield return Push(Button.Start);
+            Assert.False(gs.gamePaused);
+            yield return Push(Button.Start);
+            for (int i = 0; i < 4; i++)
+                yield return Push(Button.Down);
+            Assert.Equal(4, pause.selection);
+            yield return Push(Button.A);
+            Assert.Equal(GameState.g_state.INTRO, gs.currentState);
+            Assert.False(gs.gamePaused);
+            WaitForSave();
+            Assert.True(SaveData.LoadStats());
+            Assert.Equal(0.1f, SaveData.currentStats.soundVol, 3);
+        }
+
+        [Fact]
+        public void Hardcore_is_locked_until_its_unlock_and_then_plays_with_its_cash_health_and_waves()
+        {
+            DeleteSave();
+            Play(LockedHardcore);
+            WriteSave(stats => { stats.unlocks[2].isAwarded = true; return stats; });
+            Play(Hardcore);
+        }
+
+        static IEnumerable<object> LockedHardcore(GameState gs)
+        {
+            yield return Until(() => gs.currentState == GameState.g_state.INTRO);
+            AttachPad();
+            yield return Seconds(0.5);
+            yield return Push(Button.Down);
+            yield return Push(Button.A);
+            yield return Seconds(0.5);
+            Assert.Equal(GameState.g_state.INTRO, gs.currentState);
+        }
+
+        static IEnumerable<object> Hardcore(GameState gs)
+        {
+            yield return ToNewGame(gs, 1);
+            Assert.True(gs.isHardcore);
+            Assert.Equal((20, 1200), (gs.lives, gs.cash));
+            EnemyWave.currentWave = 2; // as if two waves had passed
+            yield return Tap(Keys.Space);
+            Assert.Equal(3, EnemyWave.currentWave);
+            yield return Until(() => gs.enemyData.Count > 0);
+            Assert.Equal(EnemyWave.waveDef[3].health * 1.5f, gs.enemyData[0].maxHealth);
+            yield return Until(() => EnemyWave.currentWave == 4);
+            Assert.DoesNotContain(EnemyWave.enemyQueue, e => e.waveNumber == 3);
+            yield return Until(() => EnemyWave.enemyQueue.Count == 0);
+            yield return Seconds(2);
+            Assert.Equal(4, EnemyWave.currentWave);
+            Assert.True(EnemyWave.timeToNextWave > 50);
+        }
+
+        [Fact]
+        public void Clearing_the_last_wave_ends_the_game_with_the_tally_and_its_level_bonus()
+        {
+            DeleteSave();
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                Play(Victory);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        static IEnumerable<object> Victory(GameState gs)
+        {
+            yield return ToNewGame(gs);
+            yield return Build(gs, Button.A, Button.A);
+            int score = gs.score;
+            EnemyWave.currentWave = EnemyWave.waveDef.Length - 1; // as if the last wave had been sent
+            yield return Until(() => gs.currentState == GameState.g_state.GAMEOVER);
+            Assert.True(gs.isCompleted);
+            yield return Until(() => gs.mGameOver.canEnd);
+            Assert.Equal(score + EnemyWave.waveDef.Length * 500 + 100, SaveData.currentStats.lifetimeScore);
+            Assert.Equal(1, SaveData.currentStats.totalGamesPlayed);
         }
     }
 }
