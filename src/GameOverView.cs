@@ -152,7 +152,8 @@ namespace Invasion_Defender
                 }
 
                 //save game stuff
-                SaveData.currentStats.lifetimeScore += gameScore;
+                if (!Guide.IsTrialMode)
+                    SaveData.currentStats.lifetimeScore += gameScore;
                 if (!gs.isTutorial)
                 {
                     SaveData.currentStats.totalGamesPlayed += 1;

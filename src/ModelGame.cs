@@ -837,12 +837,12 @@ namespace Invasion_Defender
                             
                             gs.actionForX = "upgrade (" + Tower.types[squareTower.typeNumber, squareTower.currentLevel + 1].buildCost + ")";
 
-                            if (squareTower.typeNumber == 10 && SaveData.isUnlocked(1) == false && squareTower.currentLevel == 0)
+                            if (squareTower.typeNumber == 10 && SaveData.isUnlocked(5) == false && squareTower.currentLevel == 0)
                             {
                                 // next level not unlocked
                                 gs.actionForX = "";
                             }
-                            if (squareTower.typeNumber == 10 && SaveData.isUnlocked(2) == false && squareTower.currentLevel == 1)
+                            if (squareTower.typeNumber == 10 && SaveData.isUnlocked(7) == false && squareTower.currentLevel == 1)
                             {
                                 // next level not unlocked
                                 gs.actionForX = "";

@@ -26,10 +26,17 @@ namespace Invasion_Defender.Tests
                 yield return Push(Button.Down);
             yield return Push(Button.A);
             yield return Until(() => gs.currentState == GameState.g_state.GAME);
-            yield return Until(() => gs.actionForLT != "");
+            yield return Until(() => gs.actionForLT != "" || gs.isTutorial);
         }
 
-        static IEnumerable<object> Build(GameState gs, Button menu, Button entry)
+        // The cursor to a tile, on the D-pad.
+        internal static IEnumerable<object> CursorTo(GameState gs, int x, int y)
+        {
+            while (gs.cursorX != x || gs.cursorY != y)
+                yield return Push(gs.cursorX < x ? Button.Right : gs.cursorX > x ? Button.Left : gs.cursorY < y ? Button.Up : Button.Down);
+        }
+
+        internal static IEnumerable<object> Build(GameState gs, Button menu, Button entry)
         {
             Move(Axis.RightTrigger, 1);
             yield return Frames(2);
@@ -39,7 +46,7 @@ namespace Invasion_Defender.Tests
             yield return Frames(2);
         }
 
-        static IEnumerable<object> KeyboardBuild(Keys menu, Keys entry)
+        internal static IEnumerable<object> KeyboardBuild(Keys menu, Keys entry)
         {
             KeyDown(Keys.LeftShift);
             yield return Frames(2);

@@ -49,15 +49,15 @@ namespace Invasion_Defender
             menuBlip = gs.targetGame.Content.Load<SoundEffect>("MenuBlip1");
 
 
-            if (SaveData.isUnlocked(3) == false)
+            if (SaveData.isUnlocked(6) == false)
             {
                 menus[2].labelX = "";
             }
-            if (SaveData.isUnlocked(4) == false)
+            if (SaveData.isUnlocked(1) == false)
             {
                 menus[3].labelA = "";
             }
-            if (SaveData.isUnlocked(5) == false)
+            if (SaveData.isUnlocked(4) == false)
             {
                 menus[2].labelA = "";
             }
