@@ -15,13 +15,19 @@ namespace Invasion_Defender.Tests
 {
     public class GameTests
     {
-        // From the start to a new game, the menu item chosen with A, until the first wave can be sent (the last game's
-        // wave banner holds it back for a moment).
-        internal static IEnumerable<object> ToNewGame(GameState gs, int item = 0)
+        // From the start to the main menu, with a controller plugged in.
+        internal static IEnumerable<object> ToMainMenu(GameState gs)
         {
             yield return Until(() => gs.currentState == GameState.g_state.INTRO);
             AttachPad();
             yield return Seconds(0.5);
+        }
+
+        // From the start to a new game, the menu item chosen with A, until the first wave can be sent (the last game's
+        // wave banner holds it back for a moment).
+        internal static IEnumerable<object> ToNewGame(GameState gs, int item = 0)
+        {
+            yield return ToMainMenu(gs);
             for (int i = 0; i < item; i++)
                 yield return Push(Button.Down);
             yield return Push(Button.A);
@@ -387,9 +393,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> LockedHardcore(GameState gs)
         {
-            yield return Until(() => gs.currentState == GameState.g_state.INTRO);
-            AttachPad();
-            yield return Seconds(0.5);
+            yield return ToMainMenu(gs);
             yield return Push(Button.Down);
             yield return Push(Button.A);
             yield return Seconds(0.5);

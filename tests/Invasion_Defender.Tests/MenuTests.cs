@@ -14,13 +14,6 @@ namespace Invasion_Defender.Tests
 {
     public class MenuTests
     {
-        static IEnumerable<object> ToMainMenu(GameState gs)
-        {
-            yield return Until(() => gs.currentState == GameState.g_state.INTRO);
-            AttachPad();
-            yield return Seconds(0.5);
-        }
-
         [Fact]
         public void Arrows_move_through_the_main_menu_again_and_again_and_enter_or_the_pad_opens_its_items()
         {
@@ -30,7 +23,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> MainMenu(GameState gs)
         {
-            yield return ToMainMenu(gs);
+            yield return GameTests.ToMainMenu(gs);
             IntroView menu = gs.gv.intro;
             for (int i = 1; i <= 5; i++)
             {
@@ -75,7 +68,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> SetOptions(GameState gs)
         {
-            yield return ToMainMenu(gs);
+            yield return GameTests.ToMainMenu(gs);
             Assert.True(SaveData.isUnlocked(0));
             Assert.False(SaveData.isUnlocked(3));
             for (int i = 0; i < 4; i++)
@@ -113,7 +106,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> SavedOptions(GameState gs)
         {
-            yield return ToMainMenu(gs);
+            yield return GameTests.ToMainMenu(gs);
             Assert.Equal(1, gs.gv.currentStyle);
             Assert.Same(gs.targetGame.Content.Load<Model>("Terrain_Model2"), gs.gv.TerrainModels[0]);
             Assert.Equal(0.1f, gs.soundVolume, 3);
@@ -139,7 +132,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> Statistics(GameState gs)
         {
-            yield return ToMainMenu(gs);
+            yield return GameTests.ToMainMenu(gs);
             IntroView menu = gs.gv.intro;
             for (int i = 0; i < 3; i++)
                 yield return Push(Button.Down);
@@ -235,7 +228,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> BuyNow(GameState gs)
         {
-            yield return ToMainMenu(gs);
+            yield return GameTests.ToMainMenu(gs);
             Assert.True(Guide.IsTrialMode);
             for (int i = 0; i < 5; i++)
                 yield return Tap(Keys.Down);
@@ -247,7 +240,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> ExitGame(GameState gs, Action chosen)
         {
-            yield return ToMainMenu(gs);
+            yield return GameTests.ToMainMenu(gs);
             for (int i = 0; i < 5; i++)
                 yield return Tap(Keys.Down);
             chosen();

@@ -226,9 +226,7 @@ namespace Invasion_Defender.Tests
 
         static IEnumerable<object> Unlocks(GameState gs)
         {
-            yield return Until(() => gs.currentState == GameState.g_state.INTRO);
-            AttachPad();
-            yield return null;
+            yield return GameTests.ToMainMenu(gs);
             Assert.Equal(new[] { true, true, true, true, true, true, false, false }, Enumerable.Range(0, 8).Select(SaveData.isUnlocked));
             for (int i = 0; i < 4; i++)
                 yield return Push(Button.Down);
@@ -241,11 +239,8 @@ namespace Invasion_Defender.Tests
             }
             Assert.Equal(new[] { 1, 2, 0 }, styles);
             yield return Push(Button.B);
-            yield return Push(Button.Up);
-            yield return Push(Button.Up);
-            yield return Push(Button.Up);
-
-            yield return GameTests.ToNewGame(gs, 1);
+            yield return Push(Button.Down);
+            yield return Push(Button.A);
             Assert.True(gs.isHardcore);
             gs.cash = 5000; // as if earned
             var built = new List<int>();
