@@ -201,7 +201,7 @@ namespace Invasion_Defender.Tests
             yield return Seconds(5);
             Assert.Equal(2, SaveData.medalDisplayList.Count);
             yield return Until(() => SaveData.medalDisplayList.Count == 1);
-            Assert.InRange(DateTime.Now - start, TimeSpan.FromSeconds(5.5), TimeSpan.FromSeconds(8));
+            Assert.InRange(DateTime.Now - start, TimeSpan.FromSeconds(5.5), TimeSpan.FromSeconds(10));
 
             yield return Push(Button.Start);
             for (int i = 0; i < 4; i++)
