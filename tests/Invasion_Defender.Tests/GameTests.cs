@@ -62,8 +62,6 @@ namespace Invasion_Defender.Tests
             yield return Frames(2);
         }
 
-        static int Price(string action) => int.Parse(action.Substring(action.IndexOf('(') + 1).TrimEnd(')'));
-
         [Fact]
         public void Every_tower_is_built_from_the_build_menu_where_the_rules_allow_and_repeated_upgraded_sold_and_repaired()
         {
