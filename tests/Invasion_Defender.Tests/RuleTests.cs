@@ -80,6 +80,7 @@ namespace Invasion_Defender.Tests
             EnemyWave.nextWave(gs);
             Assert.Equal(EnemyWave.waveDef.Length - 1, EnemyWave.currentWave);
             Assert.Empty(EnemyWave.enemyQueue);
+            EnemyWave.currentWave = -1; // the next game's menu would award the last wave's badges
         }
     }
 }
