@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
@@ -68,6 +69,20 @@ namespace Invasion_Defender.Tests
         {
             if (File.Exists(SaveFile))
                 File.Delete(SaveFile);
+        }
+
+        // One game as the full version: a test's own call, the only one that sets the trial check off.
+        public static void PlayFullVersion(Func<GameState, IEnumerable<object>> scenario)
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                Play(scenario);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
         }
 
         // Each yield ends a frame; a Func<bool> yielded holds the scenario until it answers true, a TimeSpan for that

@@ -52,6 +52,21 @@ namespace Invasion_Defender.Tests
             yield return Frames(2);
         }
 
+        // LT: the next wave.
+        internal static IEnumerable<object> NextWave()
+        {
+            Move(Axis.LeftTrigger, 1);
+            yield return Seconds(0.2);
+            Move(Axis.LeftTrigger, 0);
+        }
+
+        // Until the tower is built, and a frame more for the HUD to offer what can be done with it.
+        internal static IEnumerable<object> UntilBuilt(Tower tower)
+        {
+            yield return Until(() => tower.buildPercent == 1);
+            yield return null;
+        }
+
         internal static IEnumerable<object> KeyboardBuild(Keys menu, Keys entry)
         {
             KeyDown(Keys.LeftShift);
@@ -129,15 +144,13 @@ namespace Invasion_Defender.Tests
             Tower cannon = gs.mGame.whatTowerIsHere(gs.cursorX, 13);
             for (int level = 1; level <= 4; level++)
             {
-                yield return Until(() => cannon.buildPercent == 1);
-                yield return null;
+                yield return UntilBuilt(cannon);
                 int cash = gs.cash;
                 yield return Push(Button.X);
                 Assert.Equal(level, cannon.currentLevel);
                 Assert.Equal(cash - Tower.types[0, level].buildCost, gs.cash);
             }
-            yield return Until(() => cannon.buildPercent == 1);
-            yield return null;
+            yield return UntilBuilt(cannon);
             Assert.Equal("", gs.actionForX);
 
             cannon.currentHealth = 300; // as if hit
@@ -152,14 +165,11 @@ namespace Invasion_Defender.Tests
             yield return Push(Button.Y);
             Assert.False(cannon.isRepairing);
 
-            Move(Axis.LeftTrigger, 1);
-            yield return Seconds(0.2);
-            Move(Axis.LeftTrigger, 0);
+            yield return NextWave();
             Assert.Equal(0, EnemyWave.currentWave);
             yield return Tap(Keys.Right);
             Tower fresh = gs.mGame.whatTowerIsHere(gs.cursorX, 13);
-            yield return Until(() => fresh.buildPercent == 1);
-            yield return null;
+            yield return UntilBuilt(fresh);
             Assert.Equal("sell (2)", gs.actionForB);
             before = gs.cash - SaveData.currentStats.goldEarned;
             yield return Push(Button.B);
@@ -215,9 +225,7 @@ namespace Invasion_Defender.Tests
 
             while (gs.currentState == GameState.g_state.GAME)
             {
-                Move(Axis.LeftTrigger, 1);
-                yield return Seconds(0.2);
-                Move(Axis.LeftTrigger, 0);
+                yield return NextWave();
                 yield return Seconds(3);
             }
             Assert.Equal(GameState.g_state.GAMEOVER, gs.currentState);
@@ -271,9 +279,7 @@ namespace Invasion_Defender.Tests
                 Assert.Same(last, gs.superWeapon);
                 if (level == 3)
                 {
-                    Move(Axis.LeftTrigger, 1);
-                    yield return Seconds(0.2);
-                    Move(Axis.LeftTrigger, 0);
+                    yield return NextWave();
                     yield return Until(() => gs.enemyData.Count(e => e.posx >= 0) >= 3);
                 }
                 gs.superWeaponCountDown = 0; // charged
@@ -285,8 +291,7 @@ namespace Invasion_Defender.Tests
                 fired[level] = level == 1 ? SaveData.currentStats.airStrikeCount : level == 2 ? SaveData.currentStats.carpetBombCount : SaveData.currentStats.tacticalNukeCount;
                 if (level < 3)
                 {
-                    yield return Until(() => weapon.buildPercent == 1);
-                    yield return null;
+                    yield return UntilBuilt(weapon);
                     Assert.StartsWith("upgrade", gs.actionForX);
                     yield return Push(Button.X);
                 }
@@ -420,15 +425,7 @@ namespace Invasion_Defender.Tests
         public void Clearing_the_last_wave_ends_the_game_with_the_tally_and_its_level_bonus()
         {
             DeleteSave();
-            Guide.SimulateTrialMode = false;
-            try
-            {
-                Play(Victory);
-            }
-            finally
-            {
-                Guide.SimulateTrialMode = true;
-            }
+            PlayFullVersion(Victory);
         }
 
         static IEnumerable<object> Victory(GameState gs)

@@ -214,15 +214,7 @@ namespace Invasion_Defender.Tests
             Assert.Contains("sign-in is not available here", printed.ToString());
 
             bool exitChosen = false;
-            Guide.SimulateTrialMode = false;
-            try
-            {
-                Play(gs => ExitGame(gs, () => exitChosen = true));
-            }
-            finally
-            {
-                Guide.SimulateTrialMode = true;
-            }
+            PlayFullVersion(gs => ExitGame(gs, () => exitChosen = true));
             Assert.True(exitChosen);
         }
 

@@ -91,9 +91,7 @@ namespace Invasion_Defender.Tests
             else
                 gs.lives = 0; // as if lost
             yield return Until(() => t.currentStage.stageType == Stage.type.WAITBUTTON && gs.actionForLT != "");
-            Move(Axis.LeftTrigger, 1);
-            yield return Seconds(0.2);
-            Move(Axis.LeftTrigger, 0);
+            yield return GameTests.NextWave();
             Assert.Equal(0, EnemyWave.currentWave);
             if (!defend)
             {
@@ -122,15 +120,7 @@ namespace Invasion_Defender.Tests
             Play(gs => Tally(gs, true));
             Assert.Equal(74500, SaveData.currentStats.lifetimeScore);
 
-            Guide.SimulateTrialMode = false;
-            try
-            {
-                Play(gs => Tally(gs, false));
-            }
-            finally
-            {
-                Guide.SimulateTrialMode = true;
-            }
+            PlayFullVersion(gs => Tally(gs, false));
             WaitForSave();
             Assert.True(SaveData.LoadStats());
             Assert.True(SaveData.currentStats.lifetimeScore > 75000);
@@ -144,9 +134,7 @@ namespace Invasion_Defender.Tests
             yield return Push(Button.Right);
             yield return Push(Button.A);
             Assert.Equal(2, gs.towerData.Count);
-            Move(Axis.LeftTrigger, 1);
-            yield return Seconds(0.2);
-            Move(Axis.LeftTrigger, 0);
+            yield return GameTests.NextWave();
             gs.lives = 0; // as if lost
             yield return Until(() => gs.currentState == GameState.g_state.GAMEOVER);
             int score = gs.score, lifetime = SaveData.currentStats.lifetimeScore;
@@ -192,9 +180,7 @@ namespace Invasion_Defender.Tests
             Assert.True(built.isAwarded);
             Assert.InRange(built.awardDate, start, DateTime.Now);
             Assert.Equal("Novice constructor", SaveData.medalDisplayList.Single().name);
-            Move(Axis.LeftTrigger, 1);
-            yield return Seconds(0.2);
-            Move(Axis.LeftTrigger, 0);
+            yield return GameTests.NextWave();
             Assert.True(SaveData.currentStats.medalList[3].isAwarded);
             Assert.Equal(new[] { "Novice constructor", "Wave rider" }, SaveData.medalDisplayList.Select(m => m.name));
             Assert.False(SaveData.currentStats.medalList[6].isAwarded);
@@ -254,13 +240,11 @@ namespace Invasion_Defender.Tests
 
             yield return Push(Button.Left);
             Tower weapon = gs.mGame.whatTowerIsHere(gs.cursorX, gs.cursorY);
-            yield return Until(() => weapon.buildPercent == 1);
-            yield return null;
+            yield return GameTests.UntilBuilt(weapon);
             Assert.Equal("upgrade (1000)", gs.actionForX);
             yield return Push(Button.X);
             Assert.Equal(1, weapon.currentLevel);
-            yield return Until(() => weapon.buildPercent == 1);
-            yield return null;
+            yield return GameTests.UntilBuilt(weapon);
             Assert.Equal("", gs.actionForX);
         }
 
