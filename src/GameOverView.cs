@@ -32,6 +32,8 @@ namespace Invasion_Defender
 
         private Random rnd;
 
+        private RasterizerState viewportClear = new RasterizerState { ScissorTestEnable = true }; //clears the viewport only, as XNA 3.1 did
+
         #endregion
 
         #region init
@@ -195,7 +197,10 @@ namespace Invasion_Defender
             viewPortUni.Height = GameView.SHEIGHT - (int)((viewportSize) * 4);
             graphics.GraphicsDevice.Viewport = viewPortUni;
 
+            RasterizerState oldRasterizer = graphics.GraphicsDevice.RasterizerState;
+            graphics.GraphicsDevice.RasterizerState = viewportClear;
             graphics.GraphicsDevice.Clear(Color.Black);
+            graphics.GraphicsDevice.RasterizerState = oldRasterizer;
             graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
             graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
 

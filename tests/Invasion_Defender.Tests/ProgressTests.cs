@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 using static Invasion_Defender.Tests.Controls;
@@ -139,6 +140,10 @@ namespace Invasion_Defender.Tests
             yield return Until(() => gs.currentState == GameState.g_state.GAMEOVER);
             int score = gs.score, lifetime = SaveData.currentStats.lifetimeScore;
             yield return Seconds(1);
+            var heading = new Color[GameView.SWIDTH * 20];
+            Drawn = () => gs.gv.graphics.GraphicsDevice.GetBackBufferData(new Rectangle(GameView.SAFEX, GameView.SAFEY + 30, GameView.SWIDTH, 20), heading, 0, heading.Length);
+            yield return Frames(1);
+            Assert.Contains(Color.Yellow, heading); // GAME OVER, above the 3D view's cleared viewport
 
             if (skip)
             {
