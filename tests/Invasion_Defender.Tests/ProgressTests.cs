@@ -143,6 +143,7 @@ namespace Invasion_Defender.Tests
             var heading = new Color[GameView.SWIDTH * 20];
             Drawn = () => gs.gv.graphics.GraphicsDevice.GetBackBufferData(new Rectangle(GameView.SAFEX, GameView.SAFEY + 30, GameView.SWIDTH, 20), heading, 0, heading.Length);
             yield return Frames(1);
+            Drawn = null;
             Assert.Contains(Color.Yellow, heading); // GAME OVER, above the 3D view's cleared viewport
 
             if (skip)
