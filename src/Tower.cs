@@ -160,7 +160,7 @@ namespace Invasion_Defender
                 {
                     buildPercent += (delta / buildSpeed) * 10;
                 }
-                if (buildPercent > 1)
+                if (buildPercent >= 1)
                 {
                     if (typeNumber == 10)
                     {
@@ -466,6 +466,7 @@ namespace Invasion_Defender
                             new Vector3(gs.towerData[i].posx, gs.towerData[i].posy,1), "+" + t, Color.Yellow));
                         gs.mGame.gridTypes[gs.towerData[i].posx, gs.towerData[i].posy] = -1;
                         gs.towerData.RemoveAt(i);
+                        i--;
                         gs.gv.render.sortTowerLists(ref gs.towerData);
                         gs.mGame.redoPaths();
                     }
@@ -486,6 +487,7 @@ namespace Invasion_Defender
                         gs.mGame.gridTypes[gs.towerData[i].posx, gs.towerData[i].posy] = -1;
                         Enemy.influenceMap[gs.towerData[i].posx, gs.towerData[i].posy] = 0;
                         gs.towerData.RemoveAt(i);
+                        i--;
                         gs.gv.render.sortTowerLists(ref gs.towerData);
                         gs.mGame.redoPaths();
                     }

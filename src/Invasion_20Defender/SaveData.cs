@@ -116,13 +116,13 @@ namespace Invasion_Defender
                             DeleteSave();
 
                             // Open a storage container.
-                            StorageContainer container = saveDevice.OpenContainer(folderSaveName);
+                            using StorageContainer container = saveDevice.OpenContainer(folderSaveName);
 
                             // Get the path to the save game
                             string filename = Path.Combine(container.Path, savename);
 
                             //copy all the data
-                            Stream stream = File.Open(filename, FileMode.OpenOrCreate);
+                            using Stream stream = File.Open(filename, FileMode.OpenOrCreate);
                             XmlSerializer serializer =
                             new XmlSerializer(typeof(SerialData.Stats));
                             serializer.Serialize(stream, SaveData.currentStats);
@@ -176,7 +176,7 @@ namespace Invasion_Defender
                     Boolean exists=false;
 
                     // Open a storage container.
-                    StorageContainer container = saveDevice.OpenContainer(folderSaveName);
+                    using StorageContainer container = saveDevice.OpenContainer(folderSaveName);
 
                     // Get the path to the save game
                     String filename = Path.Combine(container.Path, savename);
@@ -185,7 +185,7 @@ namespace Invasion_Defender
                     if (File.Exists(filename))
                     {
                         // Open the file
-                        Stream stream = File.Open(filename, FileMode.Open);
+                        using Stream stream = File.Open(filename, FileMode.Open);
                         XmlSerializer serializer =
                             new XmlSerializer(typeof(SerialData.Stats));
                         SaveData.currentStats = (SerialData.Stats)serializer.Deserialize(stream);

@@ -103,6 +103,7 @@ namespace Invasion_Defender {
 
                     gs.enemyData.Add(e);
                     enemyQueue.RemoveAt(i);
+                    i--;
 
                     //if the enemy queue is empty, we can trigger a new wave
                     if (gs.isHardcore && enemyQueue.Count == 0 && currentWave % 5 != 4) {

@@ -632,7 +632,7 @@ namespace Invasion_Defender
                 {
                     Vector2 cLen = font.MeasureString(outStr);
 
-                    if (cLen.X > width)
+                    if (cLen.X > width && lastSpace > printedCount)
                     {                        
                         // Split at the space last seen
                         outStr = new StringBuilder(outStr.ToString(0, lastSpace - printedCount));
@@ -660,7 +660,7 @@ namespace Invasion_Defender
 
             Vector2 cLen2 = font.MeasureString(outStr);
 
-            if (cLen2.X > width)
+            if (cLen2.X > width && lastSpace > printedCount)
             {
 
                 outStr2 = new StringBuilder(outStr.ToString(lastSpace - printedCount, outStr.Length - (lastSpace - printedCount)));

@@ -490,7 +490,7 @@ namespace Invasion_Defender
 
         public void setLightAmbient(Color col)
         {
-            light.ambient = Color.White.ToVector4();
+            light.ambient = col.ToVector4();
             setLightStruct();
         }
 
@@ -1225,6 +1225,8 @@ namespace Invasion_Defender
 
             worldMatrix = Matrix.CreateScale(new Vector3(scaleX, scaleY, scaleZ)) * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateRotationX(rotationX + MathHelper.ToRadians(90)) * Matrix.CreateTranslation(new Vector3(x, y, z-0.5f));
             worldMatrix2 = Matrix.CreateScale(new Vector3(scaleX, scaleY, scaleZ)) * Matrix.CreateRotationZ(rotationZ) * Matrix.CreateRotationY(rotationY) * Matrix.CreateRotationX(rotationX + MathHelper.ToRadians(90)) * Matrix.CreateTranslation(new Vector3(x, y, z-0.5f));
+            scaleMatRZ = Matrix.CreateScale(new Vector3(scaleX, scaleY, scaleZ)) * Matrix.CreateRotationZ(rotationZ);
+            matRX = Matrix.CreateRotationX(rotationX + MathHelper.ToRadians(90));
 
             graphics.GraphicsDevice.RenderState.CullMode = CullMode.CullCounterClockwiseFace;
             graphics.GraphicsDevice.RenderState.FillMode = FillMode.Solid;
@@ -1279,7 +1281,7 @@ namespace Invasion_Defender
 
                             worldMatrix = scaleMatRZ * matRX * Matrix.CreateTranslation(new Vector3(x, y, z - 0.5f + amt2));
 
-                            mod.Bones[mesh.ParentBone.Index].Transform *= Matrix.CreateRotationY(amt);
+                            mod.Bones[mesh.ParentBone.Index].Transform = Matrix.CreateRotationY(amt);
                             modTransforms = new Matrix[mod.Bones.Count];
                             mod.CopyAbsoluteBoneTransformsTo(modTransforms);
                             effect.Parameters["xWorld"].SetValue(modTransforms[mesh.ParentBone.Index] * worldMatrix);
@@ -1373,7 +1375,7 @@ namespace Invasion_Defender
                 if (specificList.Count > 0)
                 {
                     mod = gv.enemyModels[specificList[0].type.modelNum];
-                    if (mod == null) return;
+                    if (mod == null) continue;
 
                     for (int loop = 0; loop < 2; loop++)
                     {
@@ -1446,12 +1448,12 @@ namespace Invasion_Defender
                                             morph = (((float)Math.Cos(gs.gv.game.radiusWobble * 1f) + 1) / 16);
                                         }
 
-                                        if (mesh.Name.Contains("Piston3"))
+                                        if (mesh.Name.Contains("Piston3") && j < tp.Count)
                                         {
                                             piston = tp[j].pistonPosition;
                                         }
 
-                                        if (mesh.Name.Contains("Piston4"))
+                                        if (mesh.Name.Contains("Piston4") && j < tp.Count)
                                         {
                                             piston = tp[j].pistonPosition * -1;
                                         }
@@ -1886,6 +1888,7 @@ namespace Invasion_Defender
                      }
                  }
             sbS.End();
+            sbS.Dispose();
             graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
             graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
             graphics.GraphicsDevice.SetRenderTarget(0, null);
@@ -1906,6 +1909,7 @@ namespace Invasion_Defender
                 }
             }
             sbS.End();
+            sbS.Dispose();
             graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
             graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
             graphics.GraphicsDevice.SetRenderTarget(0, null);
@@ -1989,10 +1993,10 @@ namespace Invasion_Defender
 
                                         effect.Parameters["xWorld"].SetValue(modTransforms[mesh.ParentBone.Index] * worldMatrix);
 
-                                        if (!reflected || effect.CurrentTechnique != this.effect.Techniques["Water"])
+                                        if (!reflected || effect.CurrentTechnique.Name != "Water")
                                         {
                                             
-                                                if (effect.CurrentTechnique != this.effect.Techniques["Water"])
+                                                if (effect.CurrentTechnique.Name == "Water")
                                                 {
                                                     effect.Parameters["xReflectionMap"].SetValue(reflectionMap);
                                                     effect.Parameters["xReflectionView"].SetValue(reflectionViewMatrix);

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
@@ -142,6 +143,21 @@ namespace Invasion_Defender.Tests
             Assert.Equal(0, gs.mGame.gridTypes[gs.cursorX, 13]);
 
             Tower cannon = gs.mGame.whatTowerIsHere(gs.cursorX, 13);
+            var shots = new[] { new Projectile(cannon, 0, 0, 0, null, 1, 0, 0, false), new Projectile(cannon, 0, 0, 0, null, 1, 0, 0, false), new Projectile(cannon, float.NaN, 0, 0, null, 1, 0, 0, false) };
+            shots[0].isDead = shots[1].isDead = true; // as if both hit in one frame
+            gs.projectileData.AddRange(shots);
+            yield return null;
+            Assert.DoesNotContain(gs.projectileData, p => shots.Contains(p));
+
+            Model model = gs.gv.towerModels[Tower.types[0, 0].modelNum];
+            model.Meshes[0].Name = "Rotator1"; // as if the art had a spinning part
+            Matrix spun = Matrix.Identity;
+            float wobble = 0;
+            Drawn = () => (spun, wobble) = (model.Bones[model.Meshes[0].ParentBone.Index].Transform, gs.gv.game.radiusWobble);
+            yield return Frames(3);
+            Drawn = null;
+            Assert.Equal(Math.Cos(wobble), spun.M11, 3);
+            Assert.Equal(Math.Sin(wobble), spun.M31, 3);
             for (int level = 1; level <= 4; level++)
             {
                 yield return UntilBuilt(cannon);
@@ -209,6 +225,7 @@ namespace Invasion_Defender.Tests
             Assert.Equal(new[] { 1, 1, 1, 1, 14 }, new[] { (4, 9), (4, 11), (6, 11), (6, 9), (7, 9) }.Select(p => gs.mGame.gridTypes[p.Item1, p.Item2]));
             Assert.Equal(39, gs.cash);
 
+            gs.gv.enemyModels[EnemyWave.waveDef[0].modelNum].Meshes[0].Name = "Piston3"; // as if the art had a piston
             yield return Tap(Keys.Space);
             Assert.Equal(0, EnemyWave.currentWave);
             Assert.Equal(15, EnemyWave.enemyQueue.Count + gs.enemyData.Count);

@@ -194,6 +194,10 @@ namespace Invasion_Defender.Tests
             Assert.Equal(50000, SaveData.currentStats.lifetimeScore);
             Assert.True(SaveData.currentStats.medalList[3].isAwarded);
             Assert.False(SaveData.isUnlocked(0));
+
+            File.WriteAllText(SaveFile, "not a save");
+            Assert.False(SaveData.LoadStats());
+            File.Open(SaveFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using static Invasion_Defender.Tests.Controls;
 using static Invasion_Defender.Tests.GameRunner;
@@ -32,6 +34,16 @@ namespace Invasion_Defender.Tests
             yield return GameTests.ToNewGame(gs, 2);
             Tutorial t = gs.tutorial;
             Assert.True(gs.isTutorial);
+            if (defend)
+            {
+                // A word wider than the message box stands on a line of its own.
+                var sb = new SpriteBatch(gs.gv.graphics.GraphicsDevice);
+                sb.Begin();
+                string text = "Build " + new string('W', 40) + " then " + new string('W', 40);
+                Assert.True(Task.Run(() => gs.gv.DrawWordWrapString(sb, gs.gv.font_ingame2, text, Vector2.Zero, 300 - 16, Color.White)).Wait(5000));
+                sb.End();
+                sb.Dispose();
+            }
 
             IEnumerable<object> Message(string title, int cursorX = -1, int cursorY = -1)
             {

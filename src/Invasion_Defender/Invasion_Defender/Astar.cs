@@ -259,8 +259,8 @@ namespace Invasion_Defender
 
             } while (!done && openList.Count > 0);
 
-            //if open list is empty, then no path found
-            if (openList.Count == 0)
+            //if open list ran out before the end was reached, then no path found
+            if (!done)
                 return null;
 
             //path is to the wall, no need to retrace path
@@ -523,8 +523,8 @@ namespace Invasion_Defender
             }
             while (done == 0 && openList.Count > 0);
 
-            //if open list is empty, then no path found
-            if (openList.Count == 0)
+            //if open list ran out before the destination was reached, then no path found
+            if (done == 0)
                 return null;
 
 

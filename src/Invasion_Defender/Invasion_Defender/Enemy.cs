@@ -449,7 +449,7 @@ namespace Invasion_Defender
 				return;
 			}
 			this.reloadTimer = this.type.rateOfFire;
-			Random rand = new Random(System.DateTime.Now.Millisecond);
+			Random rand = rnd;
 			if (rand.NextDouble() > this.type.fireProbability)
 			{
 				return;
@@ -514,6 +514,8 @@ namespace Invasion_Defender
 
 
 						gs.loseALife();
+						if (gs.enemyData[i].type.airUnit)
+							flyingCount--;
 						for (int j = 0; j < gs.projectileData.Count; j++)
 						{
 							if (gs.projectileData[j].target == gs.enemyData[i])

@@ -131,7 +131,7 @@ namespace Invasion_Defender
             for (int i = 0; i < rText.Count; i++)
             {
                 if (rText[i].Update(gameTime))
-                    rText.RemoveAt(i);
+                    rText.RemoveAt(i--);
             }
 
             gv.hud.Update(gameTime);
@@ -220,6 +220,7 @@ namespace Invasion_Defender
                     skySpriteBatch.Begin();
                     skySpriteBatch.Draw(gv.skyTexture, new Rectangle(0, 0, graphics.PreferredBackBufferWidth, graphics.PreferredBackBufferHeight), Color.White);
                     skySpriteBatch.End();
+                    skySpriteBatch.Dispose();
 
                     graphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
                     graphics.GraphicsDevice.RenderState.DepthBufferEnable = true;

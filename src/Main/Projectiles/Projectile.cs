@@ -183,14 +183,13 @@ namespace Invasion_Defender
             {
                 for (i = 0; i < gs.projectileData.Count; i++)
                 {
-                    if (gs.projectileData[i] != null ||
+                    if (gs.projectileData[i] == null ||
                         float.IsNaN(gs.projectileData[i].posx) ||
-                        float.IsNaN(gs.projectileData[i].posy))
+                        float.IsNaN(gs.projectileData[i].posy) ||
+                        gs.projectileData[i].isDead)
                     {
-                        if (gs.projectileData[i].isDead)
-                        {
-                            gs.projectileData.RemoveAt(i);
-                        }
+                        gs.projectileData.RemoveAt(i);
+                        i--;
                     }
                 }
             }

@@ -21,7 +21,7 @@ namespace Invasion_Defender
 
         public static void AddBurst(int sp, Vector3 pos, Vector3 constraint, int count, float power, float size, bool Additive)
         {
-            System.Random r = new System.Random(DateTime.Now.Millisecond);
+            System.Random r = new System.Random();
             for (int i = 0; i < count; i++)
             {
                 Vector3 v = new Vector3((float)(r.NextDouble() - 0.5D) * 2.0f * power, (float)(r.NextDouble() - 0.5D) * 2.0f * power, (float)(r.NextDouble() - 0.5D) * 2.0f * power);
@@ -41,7 +41,7 @@ namespace Invasion_Defender
 
         public static void AddBurstType2(int sp, Vector3 pos, Vector3 constraint, int count, float power, float size, bool Additive)
         {
-            System.Random r = new System.Random(DateTime.Now.Millisecond);
+            System.Random r = new System.Random();
             for (int i = 0; i < count; i++)
             {
                 Vector3 v = new Vector3((float)(r.NextDouble() - 0.5D) * 2.0f * power, (float)(r.NextDouble() - 0.5D) * 2.0f * power, (float)(r.NextDouble() - 0.5D) * 2.0f * power);
@@ -63,7 +63,7 @@ namespace Invasion_Defender
 
         public static void AddBurstType5(int sp, int sp2, Vector3 pos, int count, float power, float size, bool Additive, bool Additive2)
         {
-            System.Random r = new System.Random(DateTime.Now.Millisecond);
+            System.Random r = new System.Random();
             for (int i = 0; i < count; i++)
             {
                 float speedX = (float)(r.NextDouble() - 0.5D) * power * 0.5f;
@@ -98,7 +98,7 @@ namespace Invasion_Defender
 
         public static void AddBurstType4(int sp, Vector3 pos, int count, float power, float size, bool Additive)
         {
-            System.Random r = new System.Random(DateTime.Now.Millisecond);
+            System.Random r = new System.Random();
             for (int i = 0; i < count; i++)
             {
 
@@ -122,7 +122,7 @@ namespace Invasion_Defender
 
         public static void AddBurstType3(int sp, Vector3 pos, Vector3 constraint, int count, float power, float size, bool Additive)
         {
-            System.Random r = new System.Random(DateTime.Now.Millisecond);
+            System.Random r = new System.Random();
             for (int i = 0; i < count; i++)
             {
                 Vector3 v = new Vector3((float)(r.NextDouble()) * power, (float)(r.NextDouble()) * power, (float)(r.NextDouble()) * power);

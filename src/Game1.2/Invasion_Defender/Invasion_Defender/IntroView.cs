@@ -287,13 +287,13 @@ namespace Invasion_Defender
                         {
 
 
-                            if ((110 * medalDrawnCount) > GameView.SHEIGHT - 135)
+                            if ((85 * medalDrawnCount) > GameView.SHEIGHT - 135)
                             {
                                 medalScrollPosition -= 10;
 
-                                if (medalScrollPosition < (-110 * medalDrawnCount) + (GameView.SHEIGHT - 135))
+                                if (medalScrollPosition < (-85 * medalDrawnCount) + (GameView.SHEIGHT - 135))
                                 {
-                                    medalScrollPosition = (-110 * medalDrawnCount) + (GameView.SHEIGHT - 135);
+                                    medalScrollPosition = (-85 * medalDrawnCount) + (GameView.SHEIGHT - 135);
                                 }
 
                             }
