@@ -364,7 +364,7 @@ namespace Invasion_Defender
 
             if (openPercent < 1)
             {
-                openPercent += ((DateTime.Now.Ticks - lastUpdateTime) / 10000000f) * openSpeed;
+                openPercent += ((DateTime.Now.Ticks - lastUpdateTime) / (float)TimeSpan.TicksPerSecond) * openSpeed;
             }
             else
                 openPercent = 1;

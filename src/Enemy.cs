@@ -267,7 +267,7 @@ namespace Invasion_Defender
 			for (int x = 0; x < gs.MAPWIDTH; x++)
 				for (int y = 0; y < gs.MAPHEIGHT; y++)
 				{
-					influenceMap[x, y] -= (gameTime.ElapsedGameTime.Ticks / 10000000f) / 2f;
+					influenceMap[x, y] -= (gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond) / 2f;
 					if (influenceMap[x, y] < 0)
 					{
 						influenceMap[x, y] = 0;
@@ -319,7 +319,7 @@ namespace Invasion_Defender
 				return;
 			}
 
-			delta = time.ElapsedGameTime.Ticks / 10000000f;
+			delta = time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 			smokeFireCounter -= delta;
 			targetAngle = targetAngle % MathHelper.TwoPi;
 			currentAngle = currentAngle % MathHelper.TwoPi;
@@ -346,16 +346,16 @@ namespace Invasion_Defender
 				if (src != null && src.action == Tower.TowerType.Actions.SNARE && !src.isSelling && src.buildPercent == 1)
 				{
 					mod = src.projectileDamage;
-					src.currentHealth -= (time.ElapsedGameTime.Ticks / 10000000f) * .5f;
+					src.currentHealth -= (time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond) * .5f;
 				}
 				if (dst != null && dst.action == Tower.TowerType.Actions.SNARE && !dst.isSelling && dst.buildPercent == 1)
 				{
 					mod = dst.projectileDamage;
-					dst.currentHealth -= (time.ElapsedGameTime.Ticks / 10000000f) * .5f;
+					dst.currentHealth -= (time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond) * .5f;
 				}
 
-				this.offsetx += (time.ElapsedGameTime.Ticks / 10000000f) * this.speed * this.dirx * mod;
-				this.offsety += (time.ElapsedGameTime.Ticks / 10000000f) * this.speed * this.diry * mod;
+				this.offsetx += (time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond) * this.speed * this.dirx * mod;
+				this.offsety += (time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond) * this.speed * this.diry * mod;
 
 				if (!type.airUnit)
 				{
@@ -403,7 +403,7 @@ namespace Invasion_Defender
 			}
 			else
 			{
-				this.stunTimer -= time.ElapsedGameTime.Ticks / 10000000f;
+				this.stunTimer -= time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 				if (this.stunTimer < 0f)
 				{
 					this.stunTimer = 0f;
@@ -411,7 +411,7 @@ namespace Invasion_Defender
 			}
 			if (this.stunTimer == 0f && this.stunImmunityTimer > 0f)
 			{
-				this.stunImmunityTimer -= time.ElapsedGameTime.Ticks / 10000000f;
+				this.stunImmunityTimer -= time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 				if (this.stunImmunityTimer < 0f)
 				{
 					this.stunImmunityTimer = 0f;
@@ -443,7 +443,7 @@ namespace Invasion_Defender
 		}
 		public void UpdateFiring(GameTime gameTime)
 		{
-			this.reloadTimer -= gameTime.ElapsedGameTime.Ticks / 10000000f;
+			this.reloadTimer -= gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 			if (this.reloadTimer > 0f)
 			{
 				return;

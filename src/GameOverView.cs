@@ -112,7 +112,7 @@ namespace Invasion_Defender
                 viewportSize = 75;
 
                 //fade in GAME OVER
-                fadeAlpha += ((float)gameTime.ElapsedGameTime.Ticks / 10000000);
+                fadeAlpha += gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                 if (fadeAlpha > 1)
                 {
                     fadeAlpha = 1;
@@ -126,7 +126,7 @@ namespace Invasion_Defender
 
                 if (gameOverStage > 0)
                 {
-                    gameOverTimer += (float)gameTime.ElapsedGameTime.Ticks / 10000000;
+                    gameOverTimer += gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                 }
             }
 
@@ -171,7 +171,7 @@ namespace Invasion_Defender
         {
             gv.render.createShadowPlane(gv, null, gs.towerData);
 
-	        float elapsed = (float)time.ElapsedGameTime.Ticks / 10000000;
+	        float elapsed = time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 
             spriteBatch.Begin();
 
@@ -220,7 +220,7 @@ namespace Invasion_Defender
             //draw towers
             gv.render.DrawTowersStateBatched(ref gs.towerData, ref gv, ref gs);
 
-            gs.gv.game.radiusWobble += (((float)time.ElapsedGameTime.Ticks / 10000000));
+            gs.gv.game.radiusWobble += time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
             Projectile.Draw();
 
             if (gameOverStage < 9) { Particles.Draw(); }

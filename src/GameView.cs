@@ -538,7 +538,7 @@ namespace Invasion_Defender
         {
             if (gs.gamePaused == false)
             {                
-                gs.gv.render.particleTimer += ((float)gameTime.ElapsedGameTime.Ticks) / 10000000f;
+                gs.gv.render.particleTimer += gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
             }
 
             switch (gs.currentState)
@@ -549,7 +549,7 @@ namespace Invasion_Defender
                 case GameState.g_state.PRELOADER:
                     break;
                 case GameState.g_state.GAME:
-                    partTimer += ((float)gameTime.ElapsedGameTime.Ticks) / 10000000f;
+                    partTimer += gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                     if (partTimer > 1 / 10.0f)
                     {
                         partTimer = 0;

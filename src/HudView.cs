@@ -109,10 +109,10 @@ namespace Invasion_Defender
 
 		public void Update(GameTime gameTime)
 		{
-			hudRotate += (float)(gameTime.ElapsedGameTime.Ticks / 10000000.0f);
+			hudRotate += gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 			if (hudShakeTime > 0)
 			{
-				hudShakeTime -= (float)(gameTime.ElapsedGameTime.Ticks / 10000000.0f);
+				hudShakeTime -= gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 			}
 			if (gs.gamePaused)
 			{

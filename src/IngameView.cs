@@ -117,8 +117,8 @@ namespace Invasion_Defender
             targetcamx = gs.cursorX;
             targetcamy = gs.cursorY;
 
-            camx += ((targetcamx - camx) * 4) * (gameTime.ElapsedGameTime.Ticks / 10000000.0f);
-            camy += ((targetcamy - camy) * 4) * (gameTime.ElapsedGameTime.Ticks / 10000000.0f);
+            camx += ((targetcamx - camx) * 4) * (gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond);
+            camy += ((targetcamy - camy) * 4) * (gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond);
 
             if (GameState.videoBuild && videoBuildCameraMode == 1) // video mode = top down :/
                 gv.render.positionCamera(camx + camAngles.X + HudView.shakeX / 20, camy + camAngles.Y + HudView.shakeY / 20, camAngles.Z * camAngles.Z / 10 + 4);

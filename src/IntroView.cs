@@ -166,7 +166,7 @@ namespace Invasion_Defender
             SaveData.CheckStats();
 
             float deltaSeconds;
-            deltaSeconds = gameTime.ElapsedGameTime.Ticks / (float)10000000 * PLASMASPEED ;
+            deltaSeconds = gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond * PLASMASPEED ;
 
             int i;
 
@@ -456,7 +456,7 @@ namespace Invasion_Defender
             if (splashStage == 1)
             {
 
-                splashFade += ((float)(time.ElapsedGameTime.Ticks / 10000000f));
+                splashFade += time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                 if (splashFade >= 1f)
                 {
                     splashFade = 1;
@@ -469,7 +469,7 @@ namespace Invasion_Defender
             }
             if (splashStage == 3)
             {
-                splashTimer += ((float)(time.ElapsedGameTime.Ticks / 10000000f));
+                splashTimer += time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                 if (splashTimer > 5 && gv.loadCounter >= 100)
                 {
                     splashTimer = 0;
@@ -478,7 +478,7 @@ namespace Invasion_Defender
             }
             if (splashStage == 4)
             {
-                splashFade -= (float)(time.ElapsedGameTime.Ticks / 10000000f);
+                splashFade -= time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
                 if (splashFade <= 0)
                 {
                     splashStage = 5;

@@ -144,7 +144,7 @@ namespace Invasion_Defender
         public void doControl(GameTime gameTime)
         {
             DateTime t = DateTime.Now;
-            float dT = (float)((float)gameTime.ElapsedGameTime.Ticks / 10000000f);
+            float dT = gameTime.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 
                         
             if (GamePad.GetState(gs.playerpad).Triggers.Right == 0)
@@ -389,7 +389,7 @@ namespace Invasion_Defender
 
             if (keyBeingTouched)
             {
-                long delay = controlDelay * 10000;
+                long delay = controlDelay * TimeSpan.TicksPerMillisecond;
                 if (!Dpad_released)
                 {
                     // holding down

@@ -217,7 +217,7 @@ namespace Invasion_Defender
             {
                 Sound.Play("medalsound", gs.soundVolume);
             }
-            medalDisplayTimers[0] = medalDisplayTimers[0] + gt.ElapsedGameTime.Ticks / 10000000f;
+            medalDisplayTimers[0] = medalDisplayTimers[0] + gt.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
 
             middleScreen = new Vector2(GameView.SAFEX + GameView.SWIDTH / 2, GameView.SAFEY);
             sb.Begin(SpriteBlendMode.AlphaBlend);
@@ -361,8 +361,8 @@ namespace Invasion_Defender
 
         public static void addGameTime()
         {
-            currentStats.totalTimePlayed=currentStats.totalTimePlayed+gs.currentTime/10000000;
-            gs.currentTime = gs.currentTime - gs.currentTime/10000000*10000000;
+            currentStats.totalTimePlayed=currentStats.totalTimePlayed+gs.currentTime/TimeSpan.TicksPerSecond;
+            gs.currentTime = gs.currentTime - gs.currentTime/TimeSpan.TicksPerSecond*TimeSpan.TicksPerSecond;
         }
 
         public static void CheckStats()

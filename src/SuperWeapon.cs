@@ -55,7 +55,7 @@ namespace Invasion_Defender
 		    }
 	    }
 	    public void Update(GameState gs, GameTime time){
-		    float delta = (float)(time.ElapsedGameTime.Ticks/1.0E7);
+		    float delta = (float)(time.ElapsedGameTime.Ticks / (double)TimeSpan.TicksPerSecond);
 		    switch(weaponLevel){
 			    case 1:
 				    UpdateAS(gs, delta);

@@ -237,12 +237,12 @@ namespace Invasion_Defender
     {
       if (currentStage.stageType == tutorialStage.type.PAUSE)
       {
-        currentStage.pauseTime -= time.ElapsedGameTime.Ticks / 10000000f;
+        currentStage.pauseTime -= time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
         if (currentStage.pauseTime < 0f) NextStage();
       }
       else
       {
-        tutorialTimeout += time.ElapsedGameTime.Ticks / 10000000f;
+        tutorialTimeout += time.ElapsedGameTime.Ticks / (float)TimeSpan.TicksPerSecond;
         if (tutorialTimeout>currentStage.pauseTime && currentStage.stageType != tutorialStage.type.MESSAGE && stage>0)
         {
           // timeout occured
