@@ -106,7 +106,7 @@ namespace Invasion_Defender
                 if (menus[menuLevel].returnCodeA != 10 || !gs.hasSuperWeapon)
                     spriteBatch.Draw(gv.control_A,
                         new Rectangle((int)drawPosition.X, (int)(drawPosition.Y + maxDisplace * openPercent),
-                            (int)(gv.control_A.Width / 4), (int)(gv.control_A.Height / 4)),
+                            gv.control_A.Width / 4, gv.control_A.Height / 4),
                             drawColor);
 
             if (openPercent >= 1)
@@ -115,8 +115,8 @@ namespace Invasion_Defender
                     if (menus[menuLevel].returnCodeA != 10 || !gs.hasSuperWeapon)
                     {
                         drawColor = menus[menuLevel].returnCodeA >= 0 && (Tower.types[menus[menuLevel].returnCodeA, 0].buildCost > gs.cash || (gs.isTutorial && gs.tutorial.tCosts[menus[menuLevel].returnCodeA] == -1)) ? Color.Red : Color.White;
-                        float extraOff = (float)(gv.control_A.Width / 8);
-                        float extraOff2 = (float)(gv.control_A.Height / 4); 
+                        float extraOff = gv.control_A.Width / 8;
+                        float extraOff2 = gv.control_A.Height / 4; 
 
 
                         string labelText = menus[menuLevel].labelA;
@@ -150,7 +150,7 @@ namespace Invasion_Defender
                 if (menus[menuLevel].returnCodeY != 10 || !gs.hasSuperWeapon)
                     spriteBatch.Draw(gv.control_Y,
                         new Rectangle((int)drawPosition.X, (int)(drawPosition.Y - maxDisplace * openPercent),
-                            (int)(gv.control_Y.Width / 4), (int)(gv.control_Y.Height / 4)),
+                            gv.control_Y.Width / 4, gv.control_Y.Height / 4),
                             drawColor);
             if (openPercent >= 1)
             {
@@ -158,8 +158,8 @@ namespace Invasion_Defender
                     if (menus[menuLevel].returnCodeY != 10 || !gs.hasSuperWeapon)
                     {
                         drawColor = menus[menuLevel].returnCodeY >= 0 && (Tower.types[menus[menuLevel].returnCodeY, 0].buildCost > gs.cash || (gs.isTutorial && gs.tutorial.tCosts[menus[menuLevel].returnCodeY] == -1)) ? Color.Red : Color.White;
-                        float extraOff = (float)(gv.control_Y.Width / 8);
-                        float extraOff2 = (float)(gv.control_Y.Height / 4);
+                        float extraOff = gv.control_Y.Width / 8;
+                        float extraOff2 = gv.control_Y.Height / 4;
 
                         string labelText = menus[menuLevel].labelY;
                         if (menus[menuLevel].returnCodeY >= 0)
@@ -190,7 +190,7 @@ namespace Invasion_Defender
                 if (menus[menuLevel].returnCodeB != 10 || !gs.hasSuperWeapon)
                     spriteBatch.Draw(gv.control_B,
                         new Rectangle((int)(drawPosition.X + maxDisplace * openPercent), (int)drawPosition.Y,
-                            (int)(gv.control_B.Width / 4), (int)(gv.control_B.Height / 4)),
+                            gv.control_B.Width / 4, gv.control_B.Height / 4),
                             drawColor);
             if (openPercent >= 1)
             {
@@ -198,8 +198,8 @@ namespace Invasion_Defender
                     if (menus[menuLevel].returnCodeB != 10 || !gs.hasSuperWeapon)
                     {
                         drawColor = menus[menuLevel].returnCodeB >= 0 && (Tower.types[menus[menuLevel].returnCodeB, 0].buildCost > gs.cash || (gs.isTutorial && gs.tutorial.tCosts[menus[menuLevel].returnCodeB] == -1)) ? Color.Red : Color.White;
-                        float extraOff = (float)(gv.control_B.Width / 4);
-                        float extraOff2 = (float)(gv.control_B.Height / 8);
+                        float extraOff = gv.control_B.Width / 4;
+                        float extraOff2 = gv.control_B.Height / 8;
 
                         string labelText = menus[menuLevel].labelB;
                         if (menus[menuLevel].returnCodeB >= 0)
@@ -230,7 +230,7 @@ namespace Invasion_Defender
                 if (menus[menuLevel].returnCodeX != 10 || !gs.hasSuperWeapon)
                     spriteBatch.Draw(gv.control_X,
                         new Rectangle((int)(drawPosition.X - maxDisplace * openPercent), (int)drawPosition.Y,
-                            (int)(gv.control_X.Width / 4), (int)(gv.control_X.Height / 4)),
+                            gv.control_X.Width / 4, gv.control_X.Height / 4),
                             drawColor);
             if (openPercent >= 1)
             {
@@ -238,8 +238,8 @@ namespace Invasion_Defender
                     if (menus[menuLevel].returnCodeX != 10 || !gs.hasSuperWeapon)
                     {
                         drawColor = menus[menuLevel].returnCodeX >= 0 && (Tower.types[menus[menuLevel].returnCodeX, 0].buildCost > gs.cash || (gs.isTutorial && gs.tutorial.tCosts[menus[menuLevel].returnCodeX] == -1)) ? Color.Red : Color.White;
-                        float extraOff = (float)(gv.control_X.Width / 4);
-                        float extraOff2 = (float)(gv.control_X.Height / 8);
+                        float extraOff = gv.control_X.Width / 4;
+                        float extraOff2 = gv.control_X.Height / 8;
 
                         string labelText = menus[menuLevel].labelX;
                         if (menus[menuLevel].returnCodeX >= 0)

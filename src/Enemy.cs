@@ -449,8 +449,7 @@ namespace Invasion_Defender
 				return;
 			}
 			this.reloadTimer = this.type.rateOfFire;
-			Random rand = rnd;
-			if (rand.NextDouble() > this.type.fireProbability)
+			if (rnd.NextDouble() > this.type.fireProbability)
 			{
 				return;
 			}
@@ -484,8 +483,7 @@ namespace Invasion_Defender
 				float angle = (float)Math.Atan2(bestTower.posy - (posy + offsety), bestTower.posx - (posx + offsetx)) + MathHelper.Pi;
 				int projType = this.type.projectileId;
 				model.gs.projectileData.Add(new Projectile(bestTower, this.posx, this.posy, angle, this, 0.05f, this.type.damage, projType, false));
-				int num = projType;
-				switch (num)
+				switch (projType)
 				{
 					case 0:
 						Sound.Play("shoot1", gs.soundVolume);
@@ -564,7 +562,7 @@ namespace Invasion_Defender
 			
 			for (int z = 0; z < gs.enemyData.Count; z++)
 			{
-				if (!((Enemy)gs.enemyData[z]).isDying && !shadow)
+				if (!gs.enemyData[z].isDying && !shadow)
 				{
 						
 					gs.gv.render.setEffect("Colored");

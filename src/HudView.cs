@@ -137,13 +137,13 @@ namespace Invasion_Defender
 				{
 					if (selection == i)
 					{
-						selectionRise[i] += (float)(gameTime.ElapsedGameTime.Ticks / 1000000.0f);
+						selectionRise[i] += gameTime.ElapsedGameTime.Ticks / 1000000.0f;
 						if (selectionRise[i] > 1)
 							selectionRise[i] = 1;
 					}
 					else
 					{
-						selectionRise[i] -= (float)(gameTime.ElapsedGameTime.Ticks / 1000000.0f);
+						selectionRise[i] -= gameTime.ElapsedGameTime.Ticks / 1000000.0f;
 						if (selectionRise[i] < 0)
 							selectionRise[i] = 0;
 					}
@@ -178,7 +178,7 @@ namespace Invasion_Defender
 				{
 					direction1Released = true;
 				}
-				deltaAngle += (float)(gameTime.ElapsedGameTime.Ticks / 42000000.0f);
+				deltaAngle += gameTime.ElapsedGameTime.Ticks / 42000000.0f;
 				gs.gv.game.camx = camActualX;
 				gs.gv.game.camy = camActualY;
 				if (GamePad.GetState(gs.playerpad).Buttons.A == ButtonState.Pressed && gs.Button_A_Released)
@@ -424,7 +424,7 @@ namespace Invasion_Defender
 			}
 			spriteBatch.End();
 
-			float scaleFac = (float)(1280-GameView.SAFEX*2)/1280f;
+			float scaleFac = (1280-GameView.SAFEX*2)/1280f;
 
 			//Super charge bar
 			if (gs.superWeaponCharging)
@@ -561,7 +561,7 @@ namespace Invasion_Defender
 						spriteBatch.Begin();
 						str = Tower.names[t.typeNumber, 0] + strBlank + (t.currentLevel + 1);
 						sz = gv.font_ingame2.MeasureString(str);
-						DrawHUDString(spriteBatch, gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - 364 - sz.X / 2f + shakeX, GameView.SAFEY + GameView.SHEIGHT - 135 + (int)shakeY));
+						DrawHUDString(spriteBatch, gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - 364 - sz.X / 2f + shakeX, GameView.SAFEY + GameView.SHEIGHT - 135 + shakeY));
 						str = (int)t.currentHealth + "/" + t.maxHealth;
 						sz = gv.font_ingame2.MeasureString(str);
 						DrawHUDString(spriteBatch, gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - 364 - sz.X / 2f + shakeX, GameView.SAFEY + GameView.SHEIGHT - 30 + shakeY));
@@ -569,7 +569,7 @@ namespace Invasion_Defender
 						{
 							str = (int)((1 - t.shieldFactor) * 100) + strShielded;
 							sz = gv.font_ingame2.MeasureString(str);
-							DrawHUDString(spriteBatch, gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - 200 - sz.X / 2f + shakeX, GameView.SAFEY + GameView.SHEIGHT - 30 + (int)shakeY));
+							DrawHUDString(spriteBatch, gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - 200 - sz.X / 2f + shakeX, GameView.SAFEY + GameView.SHEIGHT - 30 + shakeY));
 						}
 
 						//Attack type icons

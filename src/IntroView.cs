@@ -176,24 +176,24 @@ namespace Invasion_Defender
                 posx[i] += dirx[i] * deltaSeconds;
                 posy[i] += diry[i] * deltaSeconds;
 
-                if (posx[i] < 0 - ((float)gv.cloud.Width * scalex[i] / 2))
+                if (posx[i] < 0 - (gv.cloud.Width * scalex[i] / 2))
                 {
-                    posx[i] = 0 - ((float)gv.cloud.Width * scalex[i] / 2);
+                    posx[i] = 0 - (gv.cloud.Width * scalex[i] / 2);
                     dirx[i] *= -1;
                 }
-                if (posx[i] > GameView.SWIDTH - ((float)gv.cloud.Width * scalex[i] / 2))
+                if (posx[i] > GameView.SWIDTH - (gv.cloud.Width * scalex[i] / 2))
                 {
-                    posx[i] = GameView.SWIDTH - ((float)gv.cloud.Width * scalex[i] / 2);
+                    posx[i] = GameView.SWIDTH - (gv.cloud.Width * scalex[i] / 2);
                     dirx[i] *= -1;
                 }
-                if (posy[i] < 0 - ((float)gv.cloud.Height * scaley[i] / 2))
+                if (posy[i] < 0 - (gv.cloud.Height * scaley[i] / 2))
                 {
-                    posy[i] = 0 - ((float)gv.cloud.Height * scaley[i] / 2);
+                    posy[i] = 0 - (gv.cloud.Height * scaley[i] / 2);
                     diry[i] *= -1;
                 }
-                if (posy[i] > GameView.SHEIGHT - ((float)gv.cloud.Height * scaley[i] / 2))
+                if (posy[i] > GameView.SHEIGHT - (gv.cloud.Height * scaley[i] / 2))
                 {
-                    posy[i] = GameView.SHEIGHT - ((float)gv.cloud.Height * scaley[i] / 2);
+                    posy[i] = GameView.SHEIGHT - (gv.cloud.Height * scaley[i] / 2);
                     diry[i] *= -1;
                 }
                 
@@ -212,7 +212,7 @@ namespace Invasion_Defender
                 }
                 else
                 {
-                    selectionRise[i] -= (float)gameTime.ElapsedGameTime.Ticks / (float)1000000;
+                    selectionRise[i] -= gameTime.ElapsedGameTime.Ticks / (float)1000000;
                     if (selectionRise[i] < 0)
                     {
                         selectionRise[i] = 0;
@@ -427,14 +427,14 @@ namespace Invasion_Defender
                 string str = "Loading...";
                 Vector2 v = gv.font_ingame2.MeasureString(str);
 
-                sb.DrawString(gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - (float)(v.X) - 20, GameView.SHEIGHT - v.Y - 20 + GameView.SAFEY), new Color(0.0f, 0.0f, 0.0f, (float)((time.TotalGameTime.Milliseconds / 5) % 256) / 200));
+                sb.DrawString(gv.font_ingame2, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - v.X - 20, GameView.SHEIGHT - v.Y - 20 + GameView.SAFEY), new Color(0.0f, 0.0f, 0.0f, (float)((time.TotalGameTime.Milliseconds / 5) % 256) / 200));
             }
             else
             {
                 string str = "Loading...";
                 Vector2 v = gv.font_ingameBig.MeasureString(str);
 
-                sb.DrawString(gv.font_ingameBig, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - (float)(v.X) - 20, GameView.SHEIGHT - v.Y - 20 + GameView.SAFEY), Color.White);
+                sb.DrawString(gv.font_ingameBig, str, new Vector2(GameView.SAFEX + GameView.SWIDTH - v.X - 20, GameView.SHEIGHT - v.Y - 20 + GameView.SAFEY), Color.White);
             }
 
 
@@ -608,24 +608,24 @@ namespace Invasion_Defender
                             float tempwidth = gv.font_ingame3.MeasureString(s).X / 2;
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + (float)(size.X / 2) - tempwidth
-                                    + 11, projected.Y + (float)(size.Y / 2) + 1), Color.Black);
+                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                    + 11, projected.Y + size.Y / 2 + 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + (float)(size.X / 2) - tempwidth
-                                    + 11, projected.Y + (float)(size.Y / 2) - 1), Color.Black);
+                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                    + 11, projected.Y + size.Y / 2 - 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + (float)(size.X / 2) - tempwidth
-                                    + 9, projected.Y + (float)(size.Y / 2) + 1), Color.Black);
+                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                    + 9, projected.Y + size.Y / 2 + 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + (float)(size.X / 2) - tempwidth
-                                    + 9, projected.Y + (float)(size.Y / 2) - 1), Color.Black);
+                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                    + 9, projected.Y + size.Y / 2 - 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + (float)(size.X / 2) - tempwidth
-                                    + 10, projected.Y + (float)(size.Y / 2) ), Color.Yellow);
+                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                    + 10, projected.Y + size.Y / 2 ), Color.Yellow);
                         }
                     }
                 }
@@ -879,7 +879,7 @@ namespace Invasion_Defender
                 new Vector2(GameView.SAFEX + GameView.SWIDTH - tickerPosition,
                   GameView.SHEIGHT - mesSize.Y + 3 + GameView.SAFEY), Color.White);
 
-            tickerPosition += (float)(time.ElapsedGameTime.Ticks / 70000.0f);
+            tickerPosition += time.ElapsedGameTime.Ticks / 70000.0f;
             if (tickerPosition >= GameView.SAFEX + GameView.SWIDTH + mesSize.X)
             {
                 tickerPosition = 0;

@@ -121,7 +121,6 @@ namespace Invasion_Defender
             // The start button resumes the game.
             if (padState.Buttons.Start == ButtonState.Pressed && Button_Start_Released)
             {
-                Random r = new Random(DateTime.Now.Millisecond);
                 Button_Start_Released = false;
                 
                 SaveData.SaveStats();
@@ -351,8 +350,8 @@ namespace Invasion_Defender
             }
 
 
-            gs.cursorFineX += moveX * (float)Math.Cos(MathHelper.ToRadians((float)gs.cameraRotate) * -1) - moveY * (float)Math.Sin(MathHelper.ToRadians((float)gs.cameraRotate) * -1);
-            gs.cursorFineY += moveX * (float)Math.Sin(MathHelper.ToRadians((float)gs.cameraRotate) * -1) + moveY * (float)Math.Cos(MathHelper.ToRadians((float)gs.cameraRotate) * -1);
+            gs.cursorFineX += moveX * (float)Math.Cos(MathHelper.ToRadians(gs.cameraRotate) * -1) - moveY * (float)Math.Sin(MathHelper.ToRadians(gs.cameraRotate) * -1);
+            gs.cursorFineY += moveX * (float)Math.Sin(MathHelper.ToRadians(gs.cameraRotate) * -1) + moveY * (float)Math.Cos(MathHelper.ToRadians(gs.cameraRotate) * -1);
 
             if (gs.cursorFineX <= -1)
             {

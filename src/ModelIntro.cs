@@ -172,7 +172,7 @@ namespace Invasion_Defender
                                 iv.selection = 0;
                                 iv.menuNum = 2;
                                 iv.statPage = 0; // set back to first
-                                iv.medalScrollPosition = (float)0.0f;
+                                iv.medalScrollPosition = 0.0f;
                                 iv.medalSortMode = 0;
 
                                 Sound.Play("blip1", gs.soundVolume);

@@ -55,7 +55,7 @@ namespace Invasion_Defender
 
         public void Update(GameTime gameTime)
         {
-            delta = (float)gameTime.ElapsedGameTime.Ticks * 0.0000001f / speed;
+            delta = gameTime.ElapsedGameTime.Ticks * 0.0000001f / speed;
             int i;
             float dx;
             float dy;
@@ -249,10 +249,10 @@ namespace Invasion_Defender
                 if (gs.towerData[i] != null)
                 {
                     if (gs.towerData[i].typeNumber == 4 && 
-                        !float.IsNaN((float)gs.towerData[i].posx) && 
-                        !float.IsNaN((float)gs.towerData[i].posy))
+                        !float.IsNaN(gs.towerData[i].posx) && 
+                        !float.IsNaN(gs.towerData[i].posy))
                     {
-                        lightGlows[j] = new Vector3((float)gs.towerData[i].posx, (float)gs.towerData[i].posy, 0.6f);
+                        lightGlows[j] = new Vector3(gs.towerData[i].posx, gs.towerData[i].posy, 0.6f);
                         lightCols[j] = new Vector3(1f, 1f, 0f);
                         j++;
                     }
@@ -265,10 +265,10 @@ namespace Invasion_Defender
                 if (gs.towerData[i] != null)
                 {
                     if (gs.towerData[i].typeNumber == 5 &&
-                        !float.IsNaN((float)gs.towerData[i].posx) &&
-                        !float.IsNaN((float)gs.towerData[i].posy))
+                        !float.IsNaN(gs.towerData[i].posx) &&
+                        !float.IsNaN(gs.towerData[i].posy))
                     {
-                        lightGlows[j] = new Vector3((float)gs.towerData[i].posx, (float)gs.towerData[i].posy, 0.6f);
+                        lightGlows[j] = new Vector3(gs.towerData[i].posx, gs.towerData[i].posy, 0.6f);
                         lightCols[j] = new Vector3(1f, 0f, 0f);
                         j++;
                     }
@@ -281,10 +281,10 @@ namespace Invasion_Defender
                 if (gs.towerData[i] != null)
                 {
                     if (gs.towerData[i].typeNumber == 6 &&
-                        !float.IsNaN((float)gs.towerData[i].posx) &&
-                        !float.IsNaN((float)gs.towerData[i].posy))
+                        !float.IsNaN(gs.towerData[i].posx) &&
+                        !float.IsNaN(gs.towerData[i].posy))
                     {
-                        lightGlows[j] = new Vector3((float)gs.towerData[i].posx, (float)gs.towerData[i].posy, 0.6f);
+                        lightGlows[j] = new Vector3(gs.towerData[i].posx, gs.towerData[i].posy, 0.6f);
                         lightCols[j] = new Vector3(0f, 0f, 1f);
                         j++;
                     }

@@ -57,7 +57,7 @@ namespace Invasion_Defender
             typeNumber = type;
             currentLevel = 0;
             posx = x; posy = y;
-            position = new Vector2((float)posx, (float)posy);
+            position = new Vector2(posx, posy);
             buildPercent = 0;
             turretAngle = 0;
             sellPercent = 1;
@@ -223,7 +223,7 @@ namespace Invasion_Defender
 
                 if (rnd.NextDouble() < 0.05)
                 {
-                    Particles.AddBurst(3, new Vector3((float)posx, (float)posy, 1.5f),new Vector3(0.8f,0.8f,0.5f), 10, 0.6f, 0.1f, false);
+                    Particles.AddBurst(3, new Vector3(posx, posy, 1.5f),new Vector3(0.8f,0.8f,0.5f), 10, 0.6f, 0.1f, false);
                 }
 
                 fireDef.size = ((float)rnd.NextDouble() * 3) + 0.1f;
@@ -378,8 +378,8 @@ namespace Invasion_Defender
                     }
                     if (insideRange > 0)
                     {
-                        Particles.AddBurstType2(6, new Vector3((float)posx, (float)posy, 0.7f), new Vector3(1, 1, 0), 64, 1.5f, 1.5f, true);
-                        Particles.AddBurstType2(2, new Vector3((float)posx, (float)posy, 0.7f), new Vector3(1, 1, 0), 64, 1.3f, 1.5f, false);
+                        Particles.AddBurstType2(6, new Vector3(posx, posy, 0.7f), new Vector3(1, 1, 0), 64, 1.5f, 1.5f, true);
+                        Particles.AddBurstType2(2, new Vector3(posx, posy, 0.7f), new Vector3(1, 1, 0), 64, 1.3f, 1.5f, false);
                         pistonPosition = 0.15f;
                         Sound.Play("freeze1", gs.soundVolume);
                         reloadTimer = reloadSpeed;
