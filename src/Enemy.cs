@@ -63,7 +63,7 @@ namespace Invasion_Defender
 		{
 				processorAffinity = 3;
 
-			PathFindThread = new Thread(AstarThreadVersion2);
+			PathFindThread = new Thread(AstarThread);
 			PathFindThread.Priority = ThreadPriority.Normal;
 			PathFindThread.Start();
 
@@ -101,7 +101,7 @@ namespace Invasion_Defender
 			}
 		}
 
-		public static void AstarThreadVersion2()
+		public static void AstarThread()
 		{
 
 

@@ -180,10 +180,10 @@ namespace Invasion_Defender
             string str = "GAME OVER";
             if ((gs.isTutorial) && (gs.lives > 0)) { str = "TUTORIAL COMPLETE"; }
             if ((gs.isTutorial) && (gs.lives <= 0)) { str = "TUTORIAL FAILED"; }
-            Vector2 other = gv.font_ingameBig.MeasureString(str);
+            Vector2 headingSize = gv.font_ingameBig.MeasureString(str);
             //   ###  GAME OVER  ###
-            spriteBatch.DrawString(gv.font_ingameBig, str, new Vector2((GameView.SAFEX + GameView.SWIDTH / 2) - other.X / 2 + 1, (GameView.SAFEY + 31)), Color.Black);
-            spriteBatch.DrawString(gv.font_ingameBig, str, new Vector2((GameView.SAFEX + GameView.SWIDTH / 2) - other.X / 2, (GameView.SAFEY + 30)), Color.Yellow);
+            spriteBatch.DrawString(gv.font_ingameBig, str, new Vector2((GameView.SAFEX + GameView.SWIDTH / 2) - headingSize.X / 2 + 1, (GameView.SAFEY + 31)), Color.Black);
+            spriteBatch.DrawString(gv.font_ingameBig, str, new Vector2((GameView.SAFEX + GameView.SWIDTH / 2) - headingSize.X / 2, (GameView.SAFEY + 30)), Color.Yellow);
 
             spriteBatch.End();
 
@@ -363,7 +363,7 @@ namespace Invasion_Defender
                     drawOutlineString(spriteBatch, "Unlocks", new Vector2(GameView.SAFEX + (int)((viewportSize) * 3) + (GameView.SWIDTH-(int)((viewportSize) * 6))/1.5f, GameView.SAFEY + (int)((viewportSize) * 2) + 10), Color.Yellow);
                     for (int i = 0; i < SaveData.unlockList.Count; i++)
                     {
-                        drawOutlineString2(spriteBatch, SaveData.currentStats.unlocks[SaveData.unlockList[i]].name, new Vector2(GameView.SAFEX + (int)((viewportSize) * 3) + (GameView.SWIDTH - (int)((viewportSize) * 6))/1.5f, GameView.SAFEY + (int)((viewportSize) * 2) + 70 + (i * 30)), Color.Yellow);
+                        drawSmallOutlineString(spriteBatch, SaveData.currentStats.unlocks[SaveData.unlockList[i]].name, new Vector2(GameView.SAFEX + (int)((viewportSize) * 3) + (GameView.SWIDTH - (int)((viewportSize) * 6))/1.5f, GameView.SAFEY + (int)((viewportSize) * 2) + 70 + (i * 30)), Color.Yellow);
                     }
                     gameOverStage = 9;
                 }
@@ -411,7 +411,7 @@ namespace Invasion_Defender
             sb.DrawString(gv.font_ingameBig, str, pos, c);
         }
 
-        private void drawOutlineString2(SpriteBatch sb, string str, Vector2 pos, Color c)
+        private void drawSmallOutlineString(SpriteBatch sb, string str, Vector2 pos, Color c)
         {
             sb.DrawString(gv.font_ingame1, str, pos + new Vector2(1, 1), Color.Black);
             sb.DrawString(gv.font_ingame1, str, pos + new Vector2(-1, 1), Color.Black);

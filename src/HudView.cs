@@ -298,12 +298,12 @@ namespace Invasion_Defender
 				spriteBatch.DrawString(gv.font_ingameBig, str, new Vector2(projectedPosition.X, projectedPosition.Y - size.Y / 2f), i == selection ? Color.White : Color.Purple);
 				if (i == selection)
 				{
-					float thing = gv.font_ingame3.MeasureString(selectionDescString[menuNum, i]).X / 2f;
-					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - thing + 11, projectedPosition.Y + size.Y / 2f + 1f), Color.Black);
-					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - thing + 11, projectedPosition.Y + size.Y / 2f - 1f), Color.Black);
-					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - thing + 9, projectedPosition.Y + size.Y / 2f + 1f), Color.Black);
-					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - thing + 9, projectedPosition.Y + size.Y / 2f - 1f), Color.Black);
-					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - thing + 10, projectedPosition.Y + size.Y / 2f), Color.Yellow);
+					float halfDescWidth = gv.font_ingame3.MeasureString(selectionDescString[menuNum, i]).X / 2f;
+					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - halfDescWidth + 11, projectedPosition.Y + size.Y / 2f + 1f), Color.Black);
+					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - halfDescWidth + 11, projectedPosition.Y + size.Y / 2f - 1f), Color.Black);
+					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - halfDescWidth + 9, projectedPosition.Y + size.Y / 2f + 1f), Color.Black);
+					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - halfDescWidth + 9, projectedPosition.Y + size.Y / 2f - 1f), Color.Black);
+					spriteBatch.DrawString(gv.font_ingame3, selectionDescString[menuNum, i], new Vector2(projectedPosition.X + size.X / 2f - halfDescWidth + 10, projectedPosition.Y + size.Y / 2f), Color.Yellow);
 				}
 			}
 			spriteBatch.End();
@@ -540,20 +540,20 @@ namespace Invasion_Defender
 
 					if (t != null)
 					{
-						Tower.TowerType q = Tower.types[t.typeNumber, t.currentLevel];
+						Tower.TowerType towerType = Tower.types[t.typeNumber, t.currentLevel];
 
-						if (q.modelNum > 0)
+						if (towerType.modelNum > 0)
 						{
 							gv.graphics.GraphicsDevice.Viewport = vpN;
 
 							gv.render.setLightAmbient(new Color(new Vector4(0.4f, 0.4f, 0.4f, 1.0f)));
 							gv.render.setScale(0.017f, 0.017f, 0.017f);
 							gv.render.setRotation(0, hudRotate, 0);
-							gv.render.setModelTextures(gv.towerMaps[q.modelNum, 0]);
+							gv.render.setModelTextures(gv.towerMaps[towerType.modelNum, 0]);
 							gv.render.setTextureTint(Color.LightGreen);
 
 							graphics.GraphicsDevice.RenderState.FillMode = FillMode.WireFrame;
-							gv.render.DrawModel(0f, 0f, 0f, ref gv.towerModels[q.modelNum], false, false, ref gs, true);
+							gv.render.DrawModel(0f, 0f, 0f, ref gv.towerModels[towerType.modelNum], false, false, ref gs, true);
 							graphics.GraphicsDevice.RenderState.FillMode = FillMode.Solid;
 
 							gv.graphics.GraphicsDevice.Viewport = vp;

@@ -605,26 +605,26 @@ namespace Invasion_Defender
                                 s = Language.getPhrase("earntounlock1");
                             }
 
-                            float tempwidth = gv.font_ingame3.MeasureString(s).X / 2;
+                            float halfDescWidth = gv.font_ingame3.MeasureString(s).X / 2;
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                new Vector2(projected.X + size.X / 2 - halfDescWidth
                                     + 11, projected.Y + size.Y / 2 + 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                new Vector2(projected.X + size.X / 2 - halfDescWidth
                                     + 11, projected.Y + size.Y / 2 - 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                new Vector2(projected.X + size.X / 2 - halfDescWidth
                                     + 9, projected.Y + size.Y / 2 + 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                new Vector2(projected.X + size.X / 2 - halfDescWidth
                                     + 9, projected.Y + size.Y / 2 - 1), Color.Black);
 
                             spriteBatch.DrawString(gv.font_ingame3, s,
-                                new Vector2(projected.X + size.X / 2 - tempwidth
+                                new Vector2(projected.X + size.X / 2 - halfDescWidth
                                     + 10, projected.Y + size.Y / 2 ), Color.Yellow);
                         }
                     }
@@ -736,11 +736,11 @@ namespace Invasion_Defender
                 int deltaY = 28;
                 String statString = "";
                 String valueString = "";
-                int temp1 = (int)(SaveData.currentStats.totalTimePlayed / 3600);
-                int temp2 = (int)((SaveData.currentStats.totalTimePlayed - (3600 * temp1)) / 60);
-                int temp3 = (int)((SaveData.currentStats.totalTimePlayed - (3600 * temp1) - (60 * temp2)));
+                int hours = (int)(SaveData.currentStats.totalTimePlayed / 3600);
+                int minutes = (int)((SaveData.currentStats.totalTimePlayed - (3600 * hours)) / 60);
+                int seconds = (int)((SaveData.currentStats.totalTimePlayed - (3600 * hours) - (60 * minutes)));
                 statString = "Time Played";
-                valueString = "" + temp1 + " hrs  " + temp2 + " mins  " + temp3 + " secs";
+                valueString = "" + hours + " hrs  " + minutes + " mins  " + seconds + " secs";
                 spriteBatch.DrawString(gv.font_ingame1, statString, new Vector2(GameView.SAFEX + 51, GameView.SAFEY + y + 1), Color.Black);
                 spriteBatch.DrawString(gv.font_ingame1, statString, new Vector2(GameView.SAFEX + 50, GameView.SAFEY + y), new Color(200, 200, 100));
                 spriteBatch.DrawString(gv.font_ingame1, valueString, new Vector2(GameView.SAFEX + 51 + (GameView.SWIDTH / 2), GameView.SAFEY + y + 1), Color.Black);
@@ -819,27 +819,27 @@ namespace Invasion_Defender
 
 
 
-                int tempx = (GameView.SWIDTH - 10) / 8;
-                int tempy;
-                tempy = (tempx / 16) * 9 - 6;
+                int tileWidth = (GameView.SWIDTH - 10) / 8;
+                int tileHeight;
+                tileHeight = (tileWidth / 16) * 9 - 6;
 
                 for (int uu = 0; uu < 8; uu++)
                 {
-                    Rectangle r = new Rectangle((GameView.SAFEX + 12) + (tempx * uu), (GameView.SAFEY + GameView.SHEIGHT - 85) - tempy-5, tempx-10, tempy);
-                    Vector2 v = new Vector2((GameView.SAFEX + 12) +  (tempx * uu) + ((tempx-10) / 2), ((GameView.SAFEY + GameView.SHEIGHT - 85) - tempy-5) + (tempy / 2));
+                    Rectangle r = new Rectangle((GameView.SAFEX + 12) + (tileWidth * uu), (GameView.SAFEY + GameView.SHEIGHT - 85) - tileHeight-5, tileWidth-10, tileHeight);
+                    Vector2 v = new Vector2((GameView.SAFEX + 12) +  (tileWidth * uu) + ((tileWidth-10) / 2), ((GameView.SAFEY + GameView.SHEIGHT - 85) - tileHeight-5) + (tileHeight / 2));
 
                     String descstr = "LOCKED";
-                    bool unlocked = false;
+                    bool locked = false;
 
-                    unlocked = !SaveData.currentStats.unlocks[uu].isAwarded;
+                    locked = !SaveData.currentStats.unlocks[uu].isAwarded;
 
-                    if(!unlocked){
+                    if(!locked){
                         descstr = SaveData.currentStats.unlocks[uu].name;
                     }
 
                     spriteBatch.Draw(gv.unlockImages[uu], r,
-                        unlocked ? new Color(65,65,65) : Color.White);
-                    Color c = unlocked ? Color.Red : Color.White;
+                        locked ? new Color(65,65,65) : Color.White);
+                    Color c = locked ? Color.Red : Color.White;
                     spriteBatch.DrawString(gv.font_ingame1, descstr,
                         v - new Vector2(gv.font_ingame1.MeasureString(descstr).X / 2 - 1,
                                                                             -1 * gv.font_ingame1.MeasureString(descstr).Y / 3 - 1), Color.Black);
@@ -966,7 +966,7 @@ namespace Invasion_Defender
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
 
 
-            int everyOtherFrame = 85;
+            int rowSpacing = 85;
 
             int yy = 0;
 
@@ -1031,7 +1031,7 @@ namespace Invasion_Defender
                         spriteBatch.DrawString(gv.font_ingame2, s1, new Vector2(649, pos + yy + 34), Color.Black);
                         spriteBatch.DrawString(gv.font_ingame2, s1, new Vector2(650, pos + yy + 35), Color.White);
                     }
-                    yy += everyOtherFrame;
+                    yy += rowSpacing;
                 }
 
 
@@ -1079,7 +1079,7 @@ namespace Invasion_Defender
                         spriteBatch.DrawString(gv.font_ingameBig, s1, new Vector2(649, pos + yy + 34), Color.Black);
                         spriteBatch.DrawString(gv.font_ingameBig, s1, new Vector2(650, pos + yy + 35), Color.Yellow);
                     }
-                    yy += everyOtherFrame;
+                    yy += rowSpacing;
                 }
 
 
@@ -1121,7 +1121,7 @@ namespace Invasion_Defender
                         spriteBatch.DrawString(gv.font_ingameBig, s1, new Vector2(649, pos + yy + 34), Color.Black);
                         spriteBatch.DrawString(gv.font_ingameBig, s1, new Vector2(650, pos + yy + 35), Color.Yellow);
                     }
-                    yy += everyOtherFrame;
+                    yy += rowSpacing;
                 }
 
 

@@ -359,7 +359,7 @@ namespace Invasion_Defender
 
         private Matrix scaleMatRZ;
         private Matrix matRX;
-        private List<Tower> sp;
+        private List<Tower> repairingTowers;
         private Model mod;
         private Tower tNorth;
         private Tower tSouth;
@@ -1493,17 +1493,17 @@ namespace Invasion_Defender
         {
             for (i = 0; i < 20; i++)
             {
-                tpFull[i] = new List<Tower>();
+                towersByType[i] = new List<Tower>();
                 for (j = 0; j < tlist.Count; j++)
                 {
                     if (tlist[j].typeNumber == i)
-                        tpFull[i].Add(tlist[j]);
+                        towersByType[i].Add(tlist[j]);
                 }
             }
 
             needToSortLists = false;
         }
-        public List<Tower>[] tpFull = new List<Tower>[20];
+        public List<Tower>[] towersByType = new List<Tower>[20];
         private int[] shadowSizes = new int[] { 48, 48, 16, 24, 48, 48, 16, 48, 24, 16};
 
         List<Tower> tp = new List<Tower>();
@@ -1653,7 +1653,7 @@ namespace Invasion_Defender
 
             for (i = 0; i < 20; i++)
             {
-                if (tpFull[i].Count > 0)
+                if (towersByType[i].Count > 0)
                 {
                     for (int level = 0; level < 5; level++)
                     {
@@ -1679,11 +1679,11 @@ namespace Invasion_Defender
                                     effect.Parameters["xShadowMap"].SetValue(shadowMap);
                                     effect.Parameters["xShadowMap2"].SetValue(shadowMap2);
 
-                                    for (j = 0; j < tpFull[i].Count; j++)
+                                    for (j = 0; j < towersByType[i].Count; j++)
                                     {
 
 
-                                        if (tpFull[i][j].currentLevel == level)
+                                        if (towersByType[i][j].currentLevel == level)
                                         {
                                             if (!mesh.Name.Contains("Base")
                                                 && !mesh.Name.Contains("Shimmer1")
@@ -1700,7 +1700,7 @@ namespace Invasion_Defender
                                                 && !mesh.Name.Contains("Piston4")
                                                 && !mesh.Name.Contains("Piston5"))
                                             {
-                                                worldMatrix2 = scaleMatRZ * Matrix.CreateRotationY(tpFull[i][j].currentAngle) * matRX * Matrix.CreateTranslation(new Vector3(tpFull[i][j].posx, tpFull[i][j].posy, 0.5f));                                               
+                                                worldMatrix2 = scaleMatRZ * Matrix.CreateRotationY(towersByType[i][j].currentAngle) * matRX * Matrix.CreateTranslation(new Vector3(towersByType[i][j].posx, towersByType[i][j].posy, 0.5f));                                               
                                                 effect.Parameters["xWorld"].SetValue(modTransforms[mesh.ParentBone.Index] * worldMatrix2);
                                             }
                                             else
@@ -1731,20 +1731,20 @@ namespace Invasion_Defender
 
                                                 if (mesh.Name.Contains("Piston3"))
                                                 {
-                                                    moveAmt3 = tpFull[i][j].pistonPosition * -1;
+                                                    moveAmt3 = towersByType[i][j].pistonPosition * -1;
                                                 }
 
                                                 if (mesh.Name.Contains("Piston4"))
                                                 {
-                                                    moveAmt3 = tpFull[i][j].pistonPosition * 1;
+                                                    moveAmt3 = towersByType[i][j].pistonPosition * 1;
                                                 }
 
                                                 if (mesh.Name.Contains("Piston5"))
                                                 {
-                                                    moveAmt2 = tpFull[i][j].aaPistonPosition - 0.5f;
+                                                    moveAmt2 = towersByType[i][j].aaPistonPosition - 0.5f;
                                                 }
 
-                                                worldMatrix = scaleMatRZ * matRX * Matrix.CreateTranslation(new Vector3(tpFull[i][j].posx, (float)tpFull[i][j].posy + moveAmt3, 0.5f + moveAmt2));
+                                                worldMatrix = scaleMatRZ * matRX * Matrix.CreateTranslation(new Vector3(towersByType[i][j].posx, (float)towersByType[i][j].posy + moveAmt3, 0.5f + moveAmt2));
 
 
                                                 mod.Bones[mesh.ParentBone.Index].Transform = Matrix.CreateRotationY(moveAmt);
@@ -1755,18 +1755,18 @@ namespace Invasion_Defender
 
 
                                             Color futureColor = Color.White;
-                                            if ((gs.cursorX == tpFull[i][j].posx) && (tpFull[i][j].posy == gs.cursorY) && !GameState.videoBuild) futureColor = Color.Red;
+                                            if ((gs.cursorX == towersByType[i][j].posx) && (towersByType[i][j].posy == gs.cursorY) && !GameState.videoBuild) futureColor = Color.Red;
 
                                             if (GamePad.GetState(PlayerIndex.One).Buttons.LeftShoulder == ButtonState.Pressed)
                                             {
-                                                float r = (float)tpFull[i][j].currentHealth / (float)tpFull[i][j].maxHealth;
+                                                float r = (float)towersByType[i][j].currentHealth / (float)towersByType[i][j].maxHealth;
                                                 futureColor = new Color(1.0f - r, r, 0);
                                             }
 
                                             effect.Parameters["xSpecialModel"].SetValue(0);
 
 
-                                            if (tpFull[i][j].buildPercent >= 1)
+                                            if (towersByType[i][j].buildPercent >= 1)
                                             {
                                                 if (!mesh.Name.Contains("Shimmer1") && !mesh.Name.Contains("Shimmer2") && !mesh.Name.Contains("Shimmer3") && !mesh.Name.Contains("Shimmer4"))
                                                 {
@@ -1782,14 +1782,14 @@ namespace Invasion_Defender
                                                 graphics.GraphicsDevice.RenderState.FillMode = FillMode.WireFrame;
                                                 effect.Parameters["xTint"].SetValue(Color.LightGreen.ToVector4());
                                                 effect.Parameters["xAmbient"].SetValue(1.0f);
-                                                effect.Parameters["xBuildPercent"].SetValue(tpFull[i][j].buildPercent);
+                                                effect.Parameters["xBuildPercent"].SetValue(towersByType[i][j].buildPercent);
                                                 effect.Parameters["xSpecialModel"].SetValue(2);
                                                 mesh.Draw();
                                                 graphics.GraphicsDevice.RenderState.FillMode = FillMode.Solid;
 
                                                 effect.Parameters["xAmbient"].SetValue(0.3f);
                                                 effect.Parameters["xTint"].SetValue(futureColor.ToVector4());
-                                                effect.Parameters["xBuildPercent"].SetValue(tpFull[i][j].buildPercent);
+                                                effect.Parameters["xBuildPercent"].SetValue(towersByType[i][j].buildPercent);
                                                 effect.Parameters["xSpecialModel"].SetValue(1);
                                                 if (!mesh.Name.Contains("Shimmer1") && !mesh.Name.Contains("Shimmer2") && !mesh.Name.Contains("Shimmer3") && !mesh.Name.Contains("Shimmer4"))
                                                 {
@@ -1799,21 +1799,21 @@ namespace Invasion_Defender
                                             }
                                             bool alreadyDone = false;
 
-                                            if (mesh.Name.Contains("Shimmer1") || (!mesh.Name.Contains("Base") && (tpFull[i][j].boostFactor > 1.0f) && (Tower.types[tpFull[i][j].typeNumber, 0].nonModel != "WALL")))
+                                            if (mesh.Name.Contains("Shimmer1") || (!mesh.Name.Contains("Base") && (towersByType[i][j].boostFactor > 1.0f) && (Tower.types[towersByType[i][j].typeNumber, 0].nonModel != "WALL")))
                                             {
                                                 effect.Parameters["xShimmer"].SetValue(3);
                                                 mesh.Draw();
                                                 effect.Parameters["xShimmer"].SetValue(0);
                                                 alreadyDone = true;
                                             }
-                                            if (mesh.Name.Contains("Shimmer3") || (!mesh.Name.Contains("Base") && (tpFull[i][j].healFactor < 1.0f) && !alreadyDone && (Tower.types[tpFull[i][j].typeNumber, 0].nonModel != "WALL")))
+                                            if (mesh.Name.Contains("Shimmer3") || (!mesh.Name.Contains("Base") && (towersByType[i][j].healFactor < 1.0f) && !alreadyDone && (Tower.types[towersByType[i][j].typeNumber, 0].nonModel != "WALL")))
                                             {
                                                 effect.Parameters["xShimmer"].SetValue(1);
                                                 mesh.Draw();
                                                 effect.Parameters["xShimmer"].SetValue(0);
                                                 alreadyDone = true;
                                             }
-                                            if (mesh.Name.Contains("Shimmer4") || (!mesh.Name.Contains("Base") && (tpFull[i][j].shieldFactor < 1.0f) && !alreadyDone && (Tower.types[tpFull[i][j].typeNumber, 0].nonModel != "WALL")))
+                                            if (mesh.Name.Contains("Shimmer4") || (!mesh.Name.Contains("Base") && (towersByType[i][j].shieldFactor < 1.0f) && !alreadyDone && (Tower.types[towersByType[i][j].typeNumber, 0].nonModel != "WALL")))
                                             {
                                                 effect.Parameters["xShimmer"].SetValue(4);
                                                 mesh.Draw();
@@ -1830,8 +1830,8 @@ namespace Invasion_Defender
             }
 
             //Spanner!
-            sp = tlist.FindAll(t => t.isRepairing);
-            if (sp.Count > 0)
+            repairingTowers = tlist.FindAll(t => t.isRepairing);
+            if (repairingTowers.Count > 0)
             {
                 mod = gv.spanner;
                 modTransforms = new Matrix[mod.Bones.Count];
@@ -1848,9 +1848,9 @@ namespace Invasion_Defender
                         effect.Parameters["xAmbient"].SetValue(0.3f);
 
 
-                        for (j = 0; j < sp.Count; j++)
+                        for (j = 0; j < repairingTowers.Count; j++)
                         {
-                            worldMatrix = Matrix.CreateScale(new Vector3(0.017f, 0.017f, 0.017f)) * Matrix.CreateRotationY(gv.game.radiusWobble) * Matrix.CreateRotationX(rotationX + MathHelper.ToRadians(90)) * Matrix.CreateTranslation(new Vector3(sp[j].posx, sp[j].posy, 1.5f));
+                            worldMatrix = Matrix.CreateScale(new Vector3(0.017f, 0.017f, 0.017f)) * Matrix.CreateRotationY(gv.game.radiusWobble) * Matrix.CreateRotationX(rotationX + MathHelper.ToRadians(90)) * Matrix.CreateTranslation(new Vector3(repairingTowers[j].posx, repairingTowers[j].posy, 1.5f));
 
                             effect.Parameters["xWorld"].SetValue(modTransforms[mesh.ParentBone.Index] * worldMatrix);
 
