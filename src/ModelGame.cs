@@ -210,7 +210,7 @@ namespace Invasion_Defender
 
             if (Math.Abs(GamePad.GetState(gs.playerpad).ThumbSticks.Right.Y) > 0.3f && !contextMenu.isOpen)
             {
-                if (!gs.isTutorial || gs.tutorial.buttonDisables[6] == false)
+                if (!gs.isTutorial || gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.YAXIS] == false)
                 {
                     gs.cameraPitch -= GamePad.GetState(gs.playerpad).ThumbSticks.Right.Y * dT * 20;
 
@@ -240,7 +240,7 @@ namespace Invasion_Defender
             }
 
             if (Math.Abs(GamePad.GetState(gs.playerpad).ThumbSticks.Right.X) > 0.3f && !contextMenu.isOpen &&
-                (!gs.isTutorial || gs.tutorial.buttonDisables[7] == false))
+                (!gs.isTutorial || gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.XAXIS] == false))
             {
 				if (!GameState.videoBuild || (GameState.videoBuild && IngameView.videoBuildCameraMode == 0))
 				{
@@ -273,7 +273,7 @@ namespace Invasion_Defender
 
             if (GamePad.GetState(gs.playerpad).ThumbSticks.Left.Y > 0 && t.Ticks > controlDelayTimer || (Keyboard.GetState().IsKeyDown(Keys.Up) && Game1.AllKeysUp) || GamePad.GetState(gs.playerpad).DPad.Up == ButtonState.Pressed && Dpad_released)
             {
-                if (!gs.isTutorial || gs.tutorial.buttonDisables[8] == false)
+                if (!gs.isTutorial || gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.CURSOR] == false)
                 {
                     if (!contextMenu.isOpen)
                     {
@@ -293,7 +293,7 @@ namespace Invasion_Defender
             }
             if (GamePad.GetState(gs.playerpad).ThumbSticks.Left.Y < 0 && t.Ticks > controlDelayTimer || (Keyboard.GetState().IsKeyDown(Keys.Down) && Game1.AllKeysUp) || GamePad.GetState(gs.playerpad).DPad.Down == ButtonState.Pressed && Dpad_released)
             {
-                if (!gs.isTutorial || gs.tutorial.buttonDisables[8] == false)
+                if (!gs.isTutorial || gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.CURSOR] == false)
                 {
                     if (!contextMenu.isOpen)
                     {
@@ -312,7 +312,7 @@ namespace Invasion_Defender
             }
             if (GamePad.GetState(gs.playerpad).ThumbSticks.Left.X > 0 && t.Ticks > controlDelayTimer || (Keyboard.GetState().IsKeyDown(Keys.Right) && Game1.AllKeysUp) || GamePad.GetState(gs.playerpad).DPad.Right == ButtonState.Pressed && Dpad_released)
             {
-                if (!gs.isTutorial || gs.tutorial.buttonDisables[8] == false)
+                if (!gs.isTutorial || gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.CURSOR] == false)
                 {
                     if (!contextMenu.isOpen)
                     {
@@ -331,7 +331,7 @@ namespace Invasion_Defender
             }
             if (GamePad.GetState(gs.playerpad).ThumbSticks.Left.X < 0 && t.Ticks > controlDelayTimer || (Keyboard.GetState().IsKeyDown(Keys.Left) && Game1.AllKeysUp) || GamePad.GetState(gs.playerpad).DPad.Left == ButtonState.Pressed && Dpad_released)
             {
-                if (!gs.isTutorial || gs.tutorial.buttonDisables[8] == false)
+                if (!gs.isTutorial || gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.CURSOR] == false)
                 {
                     if (!contextMenu.isOpen)
                     {
@@ -884,23 +884,23 @@ namespace Invasion_Defender
 
             if (gs.isTutorial)
             {
-                if (gs.tutorial.buttonDisables[0])
+                if (gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.LTRIG])
                 {
                     gs.actionForLT = "";
                 }
-                if (gs.tutorial.buttonDisables[1])
+                if (gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.RTRIG])
                 {
                     gs.actionForRT = "";
                 }
-                if (gs.tutorial.buttonDisables[2])
+                if (gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.A])
                 {
                     gs.actionForA = "";
                 }
-                if (gs.tutorial.buttonDisables[3])
+                if (gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.B])
                 {
                     gs.actionForB = "";
                 }
-                if (gs.tutorial.buttonDisables[4])
+                if (gs.tutorial.buttonDisables[(int)Tutorial.tutorialStage.button.X])
                 {
                     gs.actionForX = "";
                 }

@@ -107,8 +107,8 @@ namespace Invasion_Defender
 
 
                 Vector3 pos2 = pos;
-                pos2.X += (float)(Math.Sin(i * 3.1415927f * 2.0f / count + gs.gv.game.radiusWobble / 4.0f)) * power;
-                pos2.Y += (float)(Math.Cos(i * 3.1415927f * 2.0f / count + gs.gv.game.radiusWobble / 4.0f)) * power;
+                pos2.X += (float)(Math.Sin(i * MathHelper.Pi * 2.0f / count + gs.gv.game.radiusWobble / 4.0f)) * power;
+                pos2.Y += (float)(Math.Cos(i * MathHelper.Pi * 2.0f / count + gs.gv.game.radiusWobble / 4.0f)) * power;
                 if (Additive)
                 {
                     addFastParticleAdditive(sp, 4.0f, pos2, v, -0.1f, size, 0.00f);
