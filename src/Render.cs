@@ -835,9 +835,9 @@ namespace Invasion_Defender
             {
                 for (int y = 0; y < terrainLength; y++)
                 {
-                        terrainVertices[x + y * terrainWidth].Position = new Vector3((float)(x - terrainWidth / 2) * 0.5f, (float)(y - terrainLength / 2) * 0.5f, heightData[x, y] * 0.45f);
-                        terrainVertices[x + y * terrainWidth].TextureCoordinate.X = (float)x / 8.0f;
-                        terrainVertices[x + y * terrainWidth].TextureCoordinate.Y = (float)y / 8.0f;
+                        terrainVertices[x + y * terrainWidth].Position = new Vector3((x - terrainWidth / 2) * 0.5f, (y - terrainLength / 2) * 0.5f, heightData[x, y] * 0.45f);
+                        terrainVertices[x + y * terrainWidth].TextureCoordinate.X = x / 8.0f;
+                        terrainVertices[x + y * terrainWidth].TextureCoordinate.Y = y / 8.0f;
 
                         terrainVertices[x + y * terrainWidth].TexWeights.X = MathHelper.Clamp(1.0f - Math.Abs(heightData[x, y] - 0) / 0.01f, 0, 1);
                         terrainVertices[x + y * terrainWidth].TexWeights.Y = MathHelper.Clamp(1.0f - Math.Abs(heightData[x, y] - 4) / 4f, 0, 1);
@@ -1744,7 +1744,7 @@ namespace Invasion_Defender
                                                     moveAmt2 = towersByType[i][j].aaPistonPosition - 0.5f;
                                                 }
 
-                                                worldMatrix = scaleMatRZ * matRX * Matrix.CreateTranslation(new Vector3(towersByType[i][j].posx, (float)towersByType[i][j].posy + moveAmt3, 0.5f + moveAmt2));
+                                                worldMatrix = scaleMatRZ * matRX * Matrix.CreateTranslation(new Vector3(towersByType[i][j].posx, towersByType[i][j].posy + moveAmt3, 0.5f + moveAmt2));
 
 
                                                 mod.Bones[mesh.ParentBone.Index].Transform = Matrix.CreateRotationY(moveAmt);
@@ -1759,7 +1759,7 @@ namespace Invasion_Defender
 
                                             if (GamePad.GetState(PlayerIndex.One).Buttons.LeftShoulder == ButtonState.Pressed)
                                             {
-                                                float r = (float)towersByType[i][j].currentHealth / (float)towersByType[i][j].maxHealth;
+                                                float r = towersByType[i][j].currentHealth / towersByType[i][j].maxHealth;
                                                 futureColor = new Color(1.0f - r, r, 0);
                                             }
 
